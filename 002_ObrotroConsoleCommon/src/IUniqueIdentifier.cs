@@ -1,0 +1,10 @@
+namespace Obrotro.Console.Common
+{
+    /// <summary>
+    /// Implemented by objects that supply their own identifier string.
+    /// </summary>
+    public interface IUniqueIdentifier
+    {
+        string GetUniqueIdentifier();
+    }
+}

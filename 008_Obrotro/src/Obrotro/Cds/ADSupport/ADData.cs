@@ -1,0 +1,7 @@
+using System.DirectoryServices;
+using System.DirectoryServices.ActiveDirectory;
+using System.ServiceProcess;
+
+namespace Obrotro.Cds.ADSupport
+{
+}

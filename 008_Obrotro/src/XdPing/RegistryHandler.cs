@@ -1,0 +1,9 @@
+namespace XdPing
+{
+    class RegistryHandler
+    {
+        public void LoadXMLDocument(string sXML)
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace ZalbeNor
+{
+	/// <summary>
+	/// Update stages in the order an update runs them.
+	/// </summary>
+	public enum UpdateProgress
+	{
+		Backup,
+		Download,
+		Expand,
+		Copy,
+		Launching
+	}
+}
