@@ -29,6 +29,7 @@ namespace ZalbeNor
 
         private void AppStartup(object sender, StartupEventArgs args)
         {
+            Program.ConfigTrace();
             UpdateLogger(System.Reflection.MethodBase.GetCurrentMethod().Name, "Enter");
             // Passes the array object itself, so this line records its type name rather than the
             // arguments.

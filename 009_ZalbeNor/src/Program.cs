@@ -13,7 +13,7 @@ namespace ZalbeNor
         /// Tracing stays off unless a "&lt;ProductName&gt;.trace.config" file sits next to the
         /// executable.
         /// </summary>
-        private static void ConfigTrace()
+        internal static void ConfigTrace()
         {
             if (File.Exists(Path.Combine(System.Windows.Forms.Application.StartupPath, System.Windows.Forms.Application.ProductName + ".trace.config")))
             {

@@ -246,7 +246,7 @@ namespace ZalbeNor
                 }
             }
             bool ok = false;
-            for (UpdateProgress progress = UpdateProgress.Download; progress <= UpdateProgress.Launching; progress++)
+            for (UpdateProgress progress = UpdateProgress.Backup; progress <= UpdateProgress.Launching; progress++)
             {
                 string text = string.Empty;
                 ok = UpdateProcess(progress,out text);
