@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Windows.Controls.Primitives;
 
 namespace Obrotro.Console.Chrome
 {

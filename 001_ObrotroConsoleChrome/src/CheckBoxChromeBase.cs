@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Microsoft.Windows.Controls.Primitives;
 
 namespace Obrotro.Console.Chrome
 {

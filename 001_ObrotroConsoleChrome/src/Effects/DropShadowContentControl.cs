@@ -102,9 +102,9 @@ namespace Obrotro.Console.Chrome.Effects
             d.SetValue(ShadowMarginKey, new Thickness(offsetX, offsetY, -offsetX, -offsetY));
         }
 
-        public double ShadowMargin
+        public Thickness ShadowMargin
         {
-            get { return (double)GetValue(ShadowMarginProperty); }
+            get { return (Thickness)GetValue(ShadowMarginProperty); }
         }
     }
 }
