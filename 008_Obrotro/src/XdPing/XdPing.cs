@@ -201,7 +201,7 @@ using System.Text.RegularExpressions;
      {
 
         String sMsg;
-        XDPing.VersionUpdate vU = new XDPing.VersionUpdate("https://support.northwind.example/tools/xdping/update/version.xml", "XDPing.exe");
+        XDPing.VersionUpdate vU = new XDPing.VersionUpdate(Properties.Settings.Default.VersionUrl, "XDPing.exe");
 
         Assembly currAssembly = Assembly.GetEntryAssembly();
         AssemblyName myAssemblyName = new AssemblyName(currAssembly.FullName);
@@ -1938,9 +1938,8 @@ using System.Text.RegularExpressions;
             Console.Write("  Address #{0} = {1} (rDNS: {2})", count++, address, rDns);
             if ( ShowWarningIf(!ok) )
             {
-                // count++ here advances the index a second time, so the next address number is
-                // skipped.
-                AddToSummary(String.Format("DNS check failure on address #{0} = {1} (rDNS: {2})", count++, address, rDns), DISPLAY_ERROR_TYPE_WARNING);
+                // The summary names the address by the index printed above.
+                AddToSummary(String.Format("DNS check failure on address #{0} = {1} (rDNS: {2})", count - 1, address, rDns), DISPLAY_ERROR_TYPE_WARNING);
             }
         }
         count = 0;
@@ -1974,7 +1973,7 @@ using System.Text.RegularExpressions;
             Console.Write("      Address #{0} = {1} (rDNS: {2})", count++, address, rDns);
             if (ShowWarningIf(!ok))
             {
-                AddToSummary(String.Format("DNS check failure on address #{0} = {1} (rDNS: {2})", count++, address, rDns), DISPLAY_ERROR_TYPE_WARNING);
+                AddToSummary(String.Format("DNS check failure on address #{0} = {1} (rDNS: {2})", count - 1, address, rDns), DISPLAY_ERROR_TYPE_WARNING);
             }
         }
         count = 0;
