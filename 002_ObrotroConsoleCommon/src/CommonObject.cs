@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Obrotro.Console.Common
 {

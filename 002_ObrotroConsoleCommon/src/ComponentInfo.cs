@@ -6,9 +6,9 @@ namespace Obrotro.Console.Common
     /// Immutable once built: every property is checked at construction, so readers never see null
     /// or empty values.
     /// </summary>
-    internal sealed class ComponentInfo : IComponentInfo
+    public sealed class ComponentInfo : IComponentInfo
     {
-        internal ComponentInfo(string version, string componentName, string errorIdPrefix)
+        public ComponentInfo(string version, string componentName, string errorIdPrefix)
         {
             // Empty strings are rejected too, and also with ArgumentNullException.
             if (string.IsNullOrEmpty(version))

@@ -10,7 +10,7 @@ namespace Obrotro.Console.Common.ErrorReport
     using System.Text;
     using System.Xml.Serialization;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Microsoft.Win32;
 
     /// <summary>
@@ -245,7 +245,7 @@ namespace Obrotro.Console.Common.ErrorReport
         /// </summary>
         public static bool IsErrorReportingEnabled()
         {
-            using (var rootKey = RegistryUtilities.OpenSubKey(Registry.LocalMachine, RegistryView.Registry64, ErrorReportingRegistryPath))
+            using (var rootKey = RegistryUtilities.OpenSubKey(Registry.LocalMachine, Obrotro.Console.Common.RegistryView.Registry64, ErrorReportingRegistryPath))
             {
                 if (rootKey != null)
                 {

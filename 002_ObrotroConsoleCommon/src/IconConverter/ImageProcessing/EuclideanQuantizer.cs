@@ -79,7 +79,7 @@ namespace Obrotro.Console.Common.IconConverter.ImageProcessing
         /// <param name="color">The color to analyze.</param>
         /// <param name="paletteEntries">An array of colors to search.</param>
         /// <returns>The index of the closest match.</returns>
-        private static int FindNearestColor(Color color, Color[] paletteEntries)
+        internal static int FindNearestColor(Color color, Color[] paletteEntries)
         {
             var nearest = Int32.MaxValue;
             var ndx = 0;
