@@ -82,6 +82,7 @@ namespace XD5DSOutput
                     trace.TraceEvent(TraceEventType.Error, 0, "Arg =" + traceArg);
                     argIndex++;
                 }
+                CheckForSQLStats(args);
                 ProcessCommandLine(args);
             }
             else
@@ -660,6 +661,8 @@ namespace XD5DSOutput
                 System.IO.File.Delete("sqlSQLPerfCounters.csv");
                 zip.AddFileToZip(System.Environment.MachineName + "_XDDBDiag_Output.zip", "sqlSQLTransactionLogInfo.csv");
                 System.IO.File.Delete("sqlSQLTransactionLogInfo.csv");
+                zip.AddFileToZip(System.Environment.MachineName + "_XDDBDiag_Output.zip", "sqlSQLProdEditInfo.csv");
+                System.IO.File.Delete("sqlSQLProdEditInfo.csv");
             }
 
         }
