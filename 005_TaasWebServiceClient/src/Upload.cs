@@ -225,8 +225,9 @@ namespace TaasWebServiceClient
                 {
                     this.status = TaasUploadClient.STATUSSTOP;
                     // The Run pass handles STOP. It cancels the server-side upload when there is a
-                    // tid, resets nextChunkIdx to 0 and drops the pooled buffers.
-                    if (this.executed)
+                    // tid, resets nextChunkIdx to 0 and drops the pooled buffers. A new pass starts
+                    // only when none is running, as the running one handles STOP itself.
+                    if (this.executed && !this.running)
                     {
                         this.executed = false;
                         Thread theThread = (new Thread(new ThreadStart(this.Run)));
