@@ -34,7 +34,7 @@ namespace Obrotro.Console.Common.IconConverter.Internal
             public uint Length;
         }
 
-        private class ResTableEntry
+        internal class ResTableEntry
         {
             public int Name
             {
@@ -237,7 +237,7 @@ namespace Obrotro.Console.Common.IconConverter.Internal
         }
 
         [SuppressMessage("Microsoft.Usage", "CA2202:Do not dispose objects multiple times", Justification = "Object is disposed only once.")]
-        private static void ProcessIconGrpEntry(BinaryReader reader, ResTableEntry iconGrpEntry, IEnumerable<ResTableEntry> iconResources, ICollection<byte[]> icos)
+        internal static void ProcessIconGrpEntry(BinaryReader reader, ResTableEntry iconGrpEntry, IEnumerable<ResTableEntry> iconResources, ICollection<byte[]> icos)
         {
             try
             {

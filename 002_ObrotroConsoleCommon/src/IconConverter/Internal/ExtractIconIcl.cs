@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 
 namespace Obrotro.Console.Common.IconConverter.Internal
 {
@@ -26,8 +24,8 @@ namespace Obrotro.Console.Common.IconConverter.Internal
             reader.MoveTo(neHeaderPosition + 0x24);
             reader.MoveTo(neHeaderPosition + reader.ReadUInt16());
             int alignShift = reader.ReadUInt16();
-            var icons = new Dictionary<int, byte[]>();
-            var groups = new List<byte[]>();
+            var icons = new List<ExtractIconExe.ResTableEntry>();
+            var groups = new List<ExtractIconExe.ResTableEntry>();
             // TYPEINFO entries (type, count, reserved), each followed by its NAMEINFO entries
             // (offset, length, flags, id, handle, usage), until a type of 0.
             for (int type = reader.ReadUInt16(); type != 0; type = reader.ReadUInt16())
@@ -36,51 +34,22 @@ namespace Obrotro.Console.Common.IconConverter.Internal
                 reader.Skip(4);
                 for (int i = 0; i < count; i++)
                 {
-                    // Offsets and lengths are counted in units of 2^alignShift bytes.
-                    long offset = (long)reader.ReadUInt16() << alignShift;
-                    int length = reader.ReadUInt16() << alignShift;
-                    reader.Skip(2);
-                    int id = reader.ReadUInt16() & 0x7FFF;
+                    // Offsets are counted in units of 2^alignShift bytes; the group gives each image's own length.
+                    var entry = new ExtractIconExe.ResTableEntry { OffsetToData = (long)reader.ReadUInt16() << alignShift };
                     reader.Skip(4);
-                    if (type != RT_ICON && type != RT_GROUP_ICON)
-                        continue;
-                    long next = reader.Position();
-                    reader.MoveTo(offset);
+                    entry.Name = reader.ReadUInt16() & 0x7FFF;
+                    reader.Skip(4);
                     if (type == RT_ICON)
-                        icons[id] = reader.ReadBytes(length);
-                    else
-                        groups.Add(reader.ReadBytes(length));
-                    reader.MoveTo(next);
+                        icons.Add(entry);
+                    else if (type == RT_GROUP_ICON)
+                        groups.Add(entry);
                 }
             }
-            return groups.Select(group => ToIco(group, icons)).ToList();
-        }
-
-        /// <summary>
-        /// Builds ICO data from a group (GRPICONDIR, whose 14-byte entries end in an icon id
-        /// where ICO entries hold a 4-byte offset) and the icon images it names.
-        /// </summary>
-        private static byte[] ToIco(byte[] group, IDictionary<int, byte[]> icons)
-        {
-            using (var stream = new MemoryStream())
-            {
-                using (var writer = new NonClosingBinaryWriter(stream))
-                {
-                    int count = BitConverter.ToUInt16(group, 4);
-                    writer.Write(group, 0, 6);
-                    int offset = 6 + 16 * count;
-                    for (int i = 0; i < count; i++)
-                    {
-                        writer.Write(group, 6 + 14 * i, 12);
-                        writer.Write(offset);
-                        offset += BitConverter.ToInt32(group, 6 + 14 * i + 8);
-                    }
-                    // Images were read in whole alignment units; only their own length is kept.
-                    for (int i = 0; i < count; i++)
-                        writer.Write(icons[BitConverter.ToUInt16(group, 6 + 14 * i + 12)], 0, BitConverter.ToInt32(group, 6 + 14 * i + 8));
-                }
-                return stream.ToArray();
-            }
+            // The groups are built into ICO data as in an executable's resources.
+            var icos = new List<byte[]>();
+            foreach (var group in groups)
+                ExtractIconExe.ProcessIconGrpEntry(reader, group, icons, icos);
+            return icos;
         }
     }
 }
