@@ -151,19 +151,43 @@ namespace Tests
             UploadWhole(upload, file);
         }
 
+        /// <summary>
+        /// Three rounds of Go and Stop on one client, each Stop given a Pause pauseFirst ms before it
+        /// unless pauseFirst is negative, then a whole upload. A Stop that a pass misses, or that
+        /// leaves a second pass running, shows in a later round.
+        /// </summary>
+        void StopAndStartAgain(int pauseFirst)
+        {
+            string file = MakeFile(24 * 256 * 1024);
+            TaasUploadClient upload = new TaasUploadClient(site, LogIn().GetAuthCookies(), "1", file, "tests", "stop");
+            for (int round = 0; round < 3; round++)
+            {
+                upload.Go();
+                WaitFor(() => upload.GetProgress() > 10);
+                if (pauseFirst >= 0)
+                {
+                    upload.Pause();
+                    Thread.Sleep(pauseFirst);
+                }
+                upload.Stop();
+                WaitFor(upload.CanGo);
+                Assert.Equal("Stop", upload.GetStatus());
+                Assert.Equal(0, upload.GetProgress());
+                Assert.Null(Stored(file));
+            }
+            UploadWhole(upload, file);
+        }
+
         [Fact]
         public void StopCancelsTheUploadAndGoStartsAgain()
         {
-            string file = MakeFile(12 * 256 * 1024);
-            TaasUploadClient upload = new TaasUploadClient(site, LogIn().GetAuthCookies(), "1", file, "tests", "stop");
-            upload.Go();
-            WaitFor(() => upload.GetStatus().EndsWith("%"));
-            upload.Stop();
-            WaitFor(upload.CanGo);
-            Assert.Equal("Stop", upload.GetStatus());
-            Assert.Equal(0, upload.GetProgress());
-            Assert.Null(Stored(file));
-            UploadWhole(upload, file);
+            StopAndStartAgain(-1);
+        }
+
+        [Fact]
+        public void StopSoonAfterPauseIsNotLost()
+        {
+            StopAndStartAgain(50);
         }
 
         [Fact]

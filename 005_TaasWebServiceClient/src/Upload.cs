@@ -467,34 +467,38 @@ namespace TaasWebServiceClient
                 }
                 else
                 {
-                    if (this.status == TaasUploadClient.STATUSSTOP)
-                    {
-                        if (this.tid != null)
-                        {
-                            this.SendKill();
-                        }
-
-                        this.nextChunkIdx = 0;
-
-                        this.chunkDataManager.Reset();
-                    }
-                    else if (this.status == TaasUploadClient.STATUSFINISH)
-                    {
-                        this.chunkDataManager.Reset();
-                    }
-                    else if (this.status == TaasUploadClient.STATUSFATAL)
-                    {
-                        this.nextChunkIdx = 0;
-                        this.chunkDataManager.Reset();
-                    }
-
                     // Waiting for workers before clearing running keeps CanGo false until every
-                    // chunk thread has freed its buffer and updated the counters.
+                    // chunk thread has freed its buffer and updated the counters. The status is
+                    // then read, handled and running cleared under one lock, so a Stop lands
+                    // either before (this pass handles it) or after (it starts a new pass).
                     while (this.runningThread > 0)
                     {
                         Thread.Sleep(100);
                     }
-                    this.running = false;
+                    lock (this)
+                    {
+                        if (this.status == TaasUploadClient.STATUSSTOP)
+                        {
+                            if (this.tid != null)
+                            {
+                                this.SendKill();
+                            }
+
+                            this.nextChunkIdx = 0;
+
+                            this.chunkDataManager.Reset();
+                        }
+                        else if (this.status == TaasUploadClient.STATUSFINISH)
+                        {
+                            this.chunkDataManager.Reset();
+                        }
+                        else if (this.status == TaasUploadClient.STATUSFATAL)
+                        {
+                            this.nextChunkIdx = 0;
+                            this.chunkDataManager.Reset();
+                        }
+                        this.running = false;
+                    }
                 }
             }
         }
