@@ -300,6 +300,12 @@ using System.Text.RegularExpressions;
         foreach (ManagementBaseObject obj in searcher.Get())
         {
               ManagementObject rec = (ManagementObject)obj; 
+              Console.WriteLine(
+              "[EventID]\t" + rec["EventCode"]
+              + "\n[TimeWritten]\t" + rec["TimeWritten"]
+              + "\n[Source]\t" + rec["SourceName"]
+              + "\n[Message]\t" + rec["Message"] +
+              "\n---------------------------------------------------\n");
         }
      }
      Console.WriteLine("");
