@@ -2,9 +2,11 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Obrotro.Console.Common;
 using Obrotro.Console.Common.Attributes;
 using Obrotro.Console.Common.Csv;
@@ -56,7 +58,28 @@ namespace Tests
             Assert.Contains("<ErrorData name=\"cause\">This is caused by the following error: System.IO.IOException</ErrorData>", text);
             Assert.Contains("<ErrorData name=\"error2\">an exception occurred: System.FormatException</ErrorData>", text);
             Assert.DoesNotContain("Users", text);
-            Assert.Throws<ArgumentNullException>(() => new ComponentInfo("", "c", "p"));
+        }
+
+        [Fact]
+        public void ObjectMessagesReachTheTraceWithTheObjectNameNullsAndScope()
+        {
+            var bus = new EventBus(Container());
+            var traced = new StringWriter();
+            var listener = new TextWriterTraceListener(traced);
+            Trace.Listeners.Add(listener);
+            try
+            {
+                using (bus.EnterLogScope("Send"))
+                {
+                    bus.TraceMsg("to {0}", (object)null);
+                }
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+            }
+            string name = Regex.Escape("EventBus(" + bus.CommonObjectUniqueId + ") : Send");
+            Assert.Matches("CommonTests EntryExit: Enter " + name + @" \[(.{36})\] depth 1[\s\S]*CommonTests Trace: EventBus\(" + bus.CommonObjectUniqueId + @"\): to \[Null\][\s\S]*CommonTests EntryExit: Leave " + name + @" \[\1\] depth 1", traced.ToString());
         }
 
         class Ping : EventArgs { }

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace Tests
@@ -64,6 +67,55 @@ namespace Tests
             string output = MonoRun.Run(Path.Combine(folder, "XDDBDiag.exe"), folder, null, "sql", "127.0.0.1", "SiteDB", "sa", "secret");
             Assert.Contains("Security Check Failed you can not remove data update/dropt/delete not allowed", output);
             Assert.DoesNotContain("Preparing to execute", output);
+        }
+
+        static readonly string[] Statistics = { "sqlSQLServerInfo", "sqlSQLServerDBBackup", "sqlSQLServerDBSize", "sqlSQLServerConnection", "sqlSQLPerfCounters", "sqlSQLTransactionLogInfo", "sqlSQLProdEditInfo" };
+
+        /// <summary>
+        /// Makes the statistics CSVs through DBHandler, as a connected run's QueryDB does, in the exe's folder
+        /// (the current folder, as the README starts it), then zips them with the refused
+        /// connection's empty table list. Gives back the zip's entries and the CSVs left behind.
+        /// </summary>
+        static Tuple<string[], string[]> ZipStatistics(params string[] args)
+        {
+            Assembly diag = Assembly.Load("XDDBDiag");
+            Type program = diag.GetType("XD5DSOutput.Program"), handler = diag.GetType("XD5DSOutput.DBHandler");
+            BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+            // The exe's folder is where the test host loaded it from, a shadow copy.
+            string folder = Path.GetDirectoryName(diag.Location), zip = Path.Combine(folder, Environment.MachineName + "_XDDBDiag_Output.zip"), current = Environment.CurrentDirectory;
+            File.Delete(zip);
+            program.GetMethod("CheckForSQLStats", flags).Invoke(null, new object[] { args });
+            foreach (string name in Statistics)
+            {
+                var csv = (StreamWriter)handler.GetField("Datalog").GetValue(Activator.CreateInstance(handler, name));
+                csv.WriteLine("row of " + name);
+                csv.Close();
+            }
+            Environment.CurrentDirectory = folder;
+            try
+            {
+                program.GetMethod("ZipFiles", flags).Invoke(null, new object[] { "Data Source=127.0.0.1;Initial Catalog=SiteDB;Integrated Security=True;Connect Timeout=1" });
+            }
+            finally
+            {
+                Environment.CurrentDirectory = current;
+            }
+            using (ZipArchive archive = new ZipArchive(File.OpenRead(zip)))
+            {
+                return Tuple.Create(archive.Entries.Where(e => e.Name.EndsWith(".csv") && e.Length > 0).Select(e => new StreamReader(e.Open()).ReadToEnd().Trim()).ToArray(),
+                    Statistics.Where(name => File.Exists(Path.Combine(folder, name + ".csv"))).ToArray());
+            }
+        }
+
+        [Fact]
+        public void StatisticsCsvsAreZippedUnlessSqlStatsIsGiven()
+        {
+            var zipped = ZipStatistics();
+            Assert.Equal(Statistics.Select(name => "row of " + name).OrderBy(x => x), zipped.Item1.OrderBy(x => x));
+            Assert.Empty(zipped.Item2);
+            var kept = ZipStatistics("sqlstats");
+            Assert.Empty(kept.Item1);
+            Assert.Equal(Statistics, kept.Item2);
         }
     }
 }

@@ -1,8 +1,7 @@
-/* Stand-in for the two Windows kernel32 profile functions that XADSInfo's IniFile imports,
-   GetPrivateProfileString and WritePrivateProfileString, built as libkernel32.so so that Mono
-   finds it next to the exe for DllImport("kernel32"). Only section and key reads and writes:
-   names match without regard to case, names and values are trimmed of blanks, and the path is
-   opened as given. */
+/* Stand-in for the Windows kernel32 profile function that XADSInfo's IniFile reads with,
+   GetPrivateProfileString, built as libkernel32.so so that Mono finds it next to the exe for
+   DllImport("kernel32"). Only section and key reads: names match without regard to case, names
+   and values are trimmed of blanks, and the path is opened as given. */
 #include <ctype.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -31,14 +30,11 @@ static int same(const char *s, long n, const char *name)
     return (long)strlen(name) == n && strncasecmp(s, name, n) == 0;
 }
 
-/* Finds key in section. *line..*end is the key's line and *val..*vend its value; *send is where
-   the section's last non-blank line ends, or -1 when there is no such section. */
-static int find(const char *buf, long len, const char *sec, const char *key,
-                long *line, long *end, long *val, long *vend, long *send)
+/* Finds key in section; *val..*vend is its value. */
+static int find(const char *buf, long len, const char *sec, const char *key, long *val, long *vend)
 {
     long p, e, a, b, k;
     int in = 0;
-    *send = -1;
     for (p = 0; p < len; p = e + 1) {
         for (e = p; e < len && buf[e] != '\n'; e++) ;
         for (a = p; a < e && isspace((unsigned char)buf[a]); a++) ;
@@ -49,11 +45,10 @@ static int find(const char *buf, long len, const char *sec, const char *key,
             if (!(in = same(buf + a + 1, k - a - 1, sec))) continue;
         } else if (!in || a == b)
             continue;
-        *send = e < len ? e + 1 : len;
         for (k = a; k < b && buf[k] != '='; k++) ;
         if (buf[a] != '[' && k < b && same(buf + a, k - a, key)) {
             for (k++; k < b && isspace((unsigned char)buf[k]); k++) ;
-            *line = p, *end = *send, *val = k, *vend = b;
+            *val = k, *vend = b;
             return 1;
         }
     }
@@ -64,10 +59,10 @@ static int find(const char *buf, long len, const char *sec, const char *key,
    characters) and returns the number copied. */
 int GetPrivateProfileString(const char *sec, const char *key, const char *def, char *ret, int size, const char *path)
 {
-    long len, line, end, val, vend, send, n;
+    long len, val, vend, n;
     char *buf = load(path, &len);
     const char *src = def ? def : "";
-    if (buf && find(buf, len, sec, key, &line, &end, &val, &vend, &send))
+    if (buf && find(buf, len, sec, key, &val, &vend))
         src = buf + val, n = vend - val;
     else
         n = strlen(src);
@@ -76,25 +71,4 @@ int GetPrivateProfileString(const char *sec, const char *key, const char *def, c
     ret[n] = 0;
     free(buf);
     return n;
-}
-
-/* Sets key=val in section, replacing the key's line, adding it at the section's end, or adding
-   the section at the file's end; the file is made when missing. Nonzero on success. */
-long long WritePrivateProfileString(const char *sec, const char *key, const char *val, const char *path)
-{
-    long len = 0, line, end, v, vend, send, at, to;
-    char *buf = load(path, &len);
-    FILE *f;
-    int found = buf && find(buf, len, sec, key, &line, &end, &v, &vend, &send);
-    if (!buf) send = -1;
-    if (!(f = fopen(path, "wb"))) return free(buf), 0;
-    at = found ? line : send >= 0 ? send : len;
-    to = found ? end : at;
-    fwrite(buf, 1, at, f);
-    if (at > 0 && buf[at - 1] != '\n') fputs("\r\n", f);
-    if (send < 0) fprintf(f, "[%s]\r\n", sec);
-    fprintf(f, "%s=%s\r\n", key, val);
-    if (buf) fwrite(buf + to, 1, len - to, f);
-    free(buf);
-    return fclose(f) == 0;
 }
