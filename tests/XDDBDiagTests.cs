@@ -72,9 +72,10 @@ namespace Tests
         static readonly string[] Statistics = { "sqlSQLServerInfo", "sqlSQLServerDBBackup", "sqlSQLServerDBSize", "sqlSQLServerConnection", "sqlSQLPerfCounters", "sqlSQLTransactionLogInfo", "sqlSQLProdEditInfo" };
 
         /// <summary>
-        /// Makes the statistics CSVs through DBHandler, as a connected run's QueryDB does, in the exe's folder
-        /// (the current folder, as the README starts it), then zips them with the refused
-        /// connection's empty table list. Gives back the zip's entries and the CSVs left behind.
+        /// Makes the statistics CSVs through DBHandler, as a connected run's QueryDB does, in the
+        /// exe's folder (the current folder, as the README starts it), then zips them with the
+        /// refused connection's empty table list. Gives back the zip's entries and the CSVs left
+        /// behind.
         /// </summary>
         static Tuple<string[], string[]> ZipStatistics(params string[] args)
         {

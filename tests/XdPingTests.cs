@@ -42,13 +42,15 @@ namespace Tests
             Assert.Contains("There is a newer version (99.0.0.0) of this tool avaliable. See article for details - http://127.0.0.1/xdping", output);
         }
 
+        static readonly FieldInfo Errors = typeof(XdPing.XdPing).GetField("sErrors", BindingFlags.NonPublic | BindingFlags.Static);
+
         /// <summary>
         /// Calls one of XdPing's own steps with a fresh summary, as Main starts it, and gives back
         /// what it wrote to the console.
         /// </summary>
         static string Step(Action step)
         {
-            typeof(XdPing.XdPing).GetField("sErrors", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new List<DisplayError>());
+            Errors.SetValue(null, new List<DisplayError>());
             TextWriter console = Console.Out, output = new StringWriter();
             Console.SetOut(output);
             try
@@ -64,7 +66,7 @@ namespace Tests
 
         static List<DisplayError> Summary()
         {
-            return (List<DisplayError>)typeof(XdPing.XdPing).GetField("sErrors", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            return (List<DisplayError>)Errors.GetValue(null);
         }
 
         [Fact]
