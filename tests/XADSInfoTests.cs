@@ -33,13 +33,15 @@ namespace Tests
             Assert.Contains("Driver = IMASQL.dll", File.ReadAllText(Path.Combine(folder, "XADSInfoLog.txt")));
         }
 
-        [Fact]
-        public void OtherDriverIsUnsupportedAndAMissingDsnGivesEmptyValues()
+        [Theory]
+        [InlineData("imaoracle.dll")]
+        [InlineData(null)]
+        public void OtherOrAbsentDriverIsUnsupportedAndAMissingDsnGivesEmptyValues(string driver)
         {
-            string output = Run("imaoracle.dll", null, out string folder);
-            Assert.Contains("Unsupported IMA DS DRIVER imaoracle.dll", output);
+            string output = Run(driver, null, out string folder);
+            Assert.Contains("Unsupported IMA DS DRIVER " + driver, output);
             Assert.DoesNotContain("Getting Database Information", output);
-            Assert.Equal("imaoracle.dll,,,,", File.ReadAllLines(Directory.GetFiles(folder, "*_DSN.csv").Single())[1]);
+            Assert.Equal(driver + ",,,,", File.ReadAllLines(Directory.GetFiles(folder, "*_DSN.csv").Single())[1]);
         }
     }
 
@@ -54,7 +56,8 @@ namespace Tests
             Directory.CreateDirectory(dir);
             var values = new XElement("values");
             for (int i = 0; i < namesAndValues.Length; i += 2)
-                values.Add(new XElement("value", new XAttribute("name", namesAndValues[i]), new XAttribute("type", "string"), namesAndValues[i + 1]));
+                if (namesAndValues[i + 1] != null)
+                    values.Add(new XElement("value", new XAttribute("name", namesAndValues[i]), new XAttribute("type", "string"), namesAndValues[i + 1]));
             File.WriteAllText(Path.Combine(dir, "values.xml"), values.ToString());
         }
     }

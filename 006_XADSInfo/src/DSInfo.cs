@@ -178,18 +178,18 @@ namespace XADSInfo
                             if (strDataType.Contains("datetime") && !System.DBNull.Value.Equals(dr[i]) && logtime == "true")
                             {
                                 // The value goes through ToString and is then parsed back, which
-                                // depends on the current culture. A "Z" suffix is appended without
-                                // converting to UTC, so the time stays as stored.
-                                DateTime dtDateTime = DateTime.Parse(dr[i].ToString());
+                                // depends on the current culture. The local time is converted to UTC
+                                // before the "Z" suffix is appended.
+                                DateTime dtDateTime = DateTime.Parse(dr[i].ToString()).ToUniversalTime();
                                 string strISOformat=dtDateTime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss")+"Z";
                                 lineOutput += strISOformat+ ",";
                             }
                             else
                             {
-                                // Values are not quoted or escaped. A comma inside a value, as in
-                                // @@Version text, shifts later columns in the CSV.
+                                // A value with a comma, quote or line break, as in @@Version text,
+                                // is quoted so that it stays in its own column.
                                 if (!System.DBNull.Value.Equals(dr[i]))
-                                    lineOutput += dr[i].ToString() + ",";
+                                    lineOutput += CsvValue(dr[i].ToString()) + ",";
                                 else
                                     lineOutput += ",";
                             }
@@ -201,15 +201,19 @@ namespace XADSInfo
                     if (!System.DBNull.Value.Equals(dr[i]))
                     {
                         string strDataType = dr.GetDataTypeName(i);
-                        if (strDataType.Contains("datetime") && !System.DBNull.Value.Equals(dr[i]) && logtime == "true")
+                        if (strDataType.Contains("binary"))
                         {
-                            DateTime dtDateTime = DateTime.Parse(dr[i].ToString());
+                            lineOutput += "0x" + BitConverter.ToString((byte[])dr[i]).Replace("-", "");
+                        }
+                        else if (strDataType.Contains("datetime") && !System.DBNull.Value.Equals(dr[i]) && logtime == "true")
+                        {
+                            DateTime dtDateTime = DateTime.Parse(dr[i].ToString()).ToUniversalTime();
                             string strISOformat = dtDateTime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss") + "Z";
                             lineOutput += strISOformat;
                         }
                         else
                         {
-                            lineOutput += dr[i].ToString();
+                            lineOutput += CsvValue(dr[i].ToString());
                         }
 
                     }
@@ -237,6 +241,16 @@ namespace XADSInfo
 
 
         }
+        /// <summary>
+        /// Quotes a value that holds a comma, a quote or a line break, doubling its quotes.
+        /// </summary>
+        private static string CsvValue(string value)
+        {
+            if (value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+                return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
+        }
+
         /// <summary>
         /// Creates or overwrites &lt;label&gt;.csv in the executable's folder. On failure it only
         /// logs the error and leaves Datalog unchanged.

@@ -105,7 +105,7 @@ namespace XADSInfo
         {
             string strConnection=null;
             string regKeyPath = @"HKEY_LOCAL_MACHINE\SOFTWARE\Obrotro\IMA";
-            string DB_driver = (string)Registry.GetValue(regKeyPath, "DatabaseDriver", null);
+            string DB_driver = (string)Registry.GetValue(regKeyPath, "DatabaseDriver", null) ?? "";
             string db_Name = null;
             string db_Server = null;
             string db_driver = null;
@@ -125,8 +125,7 @@ namespace XADSInfo
             Console.WriteLine(log_info);
             trace.TraceEvent(TraceEventType.Start, 0, "GetDSNInfo"+log_info);
             dbname = db_Name;
-            // ToLower throws if the DatabaseDriver registry value is absent. That exception is not
-            // caught here.
+            // An absent DatabaseDriver registry value is read as an empty, unsupported driver.
             WriteDSNInfo(DB_driver.ToLower(), db_Server, db_Name, db_driver, db_failover);
             // The comparison is case-insensitive because both sides are lowercased.
             if (DB_driver.ToLower() == "imasql.dll")
@@ -215,9 +214,8 @@ namespace XADSInfo
             string appversion = string.Empty;
             int majorVer =  Assembly.GetExecutingAssembly().GetName().Version.Major;
             int minorVer = Assembly.GetExecutingAssembly().GetName().Version.Minor;
-            // The minor version is added as tenths. Example: 2.3 gives "2.3", but minor 10 on
-            // major 1 gives "2". The decimal separator follows the current culture.
-            appversion=(majorVer+(minorVer*0.1)).ToString();
+            // Example: major 1 and minor 10 give "1.10".
+            appversion=majorVer + "." + minorVer;
 
             return appversion;
         }
