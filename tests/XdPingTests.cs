@@ -42,6 +42,33 @@ namespace Tests
             Assert.Contains("There is a newer version (99.0.0.0) of this tool avaliable. See article for details - http://127.0.0.1/xdping", output);
         }
 
+        [Fact]
+        public void VersionCheckComparesEachPartInTurn()
+        {
+            string folder = MonoRun.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "version.xml"), "<Tools><XDPing.exe version=\"0.12.0.0\"/></Tools>");
+            Assert.Contains("Checking version : You are using the latest version.", MonoRun.Run("XdPing.exe", folder, null, "/help"));
+        }
+
+        [Fact]
+        public void AVdaWithoutAPortValueKeepsTheDefaultPort()
+        {
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+            Type xdping = typeof(XdPing.XdPing);
+            xdping.GetField("bisVDA", flags).SetValue(null, true);
+            xdping.GetField("bisX86", flags).SetValue(null, true);
+            try
+            {
+                xdping.GetMethod("SetWcfPort", flags).Invoke(null, null);
+            }
+            finally
+            {
+                xdping.GetField("bisVDA", flags).SetValue(null, false);
+                xdping.GetField("bisX86", flags).SetValue(null, false);
+            }
+            Assert.Equal(80, xdping.GetField("wcfPort", flags).GetValue(null));
+        }
+
         static readonly FieldInfo Errors = typeof(XdPing.XdPing).GetField("sErrors", BindingFlags.NonPublic | BindingFlags.Static);
 
         /// <summary>

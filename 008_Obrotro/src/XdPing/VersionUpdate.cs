@@ -29,12 +29,8 @@ namespace XDPing
         }
         private bool isLater(Version programversion)
         {
-            long latest = ( programversion.Major * 1000 ) + (programversion.Minor * 100) 
-                        + (programversion.Build * 10) + programversion.Revision;
-            long programvers = (latestversion.Major * 1000) + (latestversion.Minor * 100)
-                                + (latestversion.Build * 10) + latestversion.Revision;
-
-            return (programvers > latest);
+            // Version compares major, minor, build and revision in turn, so 1.10 is later than 1.9.
+            return (latestversion > programversion);
         }
 
         /// <summary>
@@ -44,11 +40,12 @@ namespace XDPing
         public bool IsCurrentVersion(Version programversion)
         {
             string temp = "NA";
+            XmlTextReader reader = null;
 
             try
             {
                 string verstring ="";
-                XmlTextReader reader = new XmlTextReader(_sUrl);
+                reader = new XmlTextReader(_sUrl);
                 // A DOCTYPE in the downloaded file is skipped, not processed.
                 reader.DtdProcessing = DtdProcessing.Ignore;
 
@@ -94,6 +91,13 @@ namespace XDPing
             catch (System.UriFormatException euri)
             {
                 Console.WriteLine("UpdateVersion Error {0}", euri.Message);
+            }
+            finally
+            {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
 
             return false;

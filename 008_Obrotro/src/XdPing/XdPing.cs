@@ -835,9 +835,9 @@ using System.Text.RegularExpressions;
                //This key value is available on XD40, XD50 is well for backward compatable
                if (keyvalue == null)
                    keyvalue = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Obrotro\VirtualDesktopAgent\InstallData", "WCF_PORT", null) as string;
-               // Convert.ToInt32 of a null string yields 0. A VDA with neither registry value
-               // therefore ends up with wcfPort 0 instead of the default 80.
-               wcfPort = Convert.ToInt32(keyvalue);
+               // A VDA with neither registry value keeps the default of 80.
+               if (keyvalue != null)
+                   wcfPort = Convert.ToInt32(keyvalue);
             }
             else if (bisX64)
             {
@@ -846,7 +846,8 @@ using System.Text.RegularExpressions;
                //This key value is available on XD40, XD50 is well for backward compatable
                if (keyvalue == null)
                    keyvalue = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Obrotro\VirtualDesktopAgent\InstallData", "WCF_PORT", null) as string;
-               wcfPort = Convert.ToInt32(keyvalue);
+               if (keyvalue != null)
+                   wcfPort = Convert.ToInt32(keyvalue);
             }
         }
 
@@ -1154,15 +1155,14 @@ using System.Text.RegularExpressions;
                   else
                   {
                     ts = now.Subtract(remoteTime);
-                    // TimeSpan.Minutes is only the minutes component, from −59 to 59, and keeps
-                    // its sign. For example, 1h02m gives 2. Negative values fall into the default
-                    // case of DisplayDifferenceOutput.
-                    Console.Write("    -  Time Difference = {0} minutes", ts.Minutes);
-                    int ret = DisplayDifferenceOutput(ts.Minutes);
+                    // As above, the whole difference in minutes without its sign, so 1h02m gives 62.
+                    sTime = Math.Abs((int)ts.TotalMinutes);
+                    Console.Write("    -  Time Difference = {0} minutes", sTime);
+                    int ret = DisplayDifferenceOutput(sTime);
 
                     if (ret != DISPLAY_ERROR_TYPE_NONE)
                       {
-                       AddToSummary(String.Format("    -  Time Difference = {0} minutes", ts.Minutes), ret);
+                       AddToSummary(String.Format("    -  Time Difference = {0} minutes", sTime), ret);
                      }
 
                    }
@@ -2162,8 +2162,7 @@ using System.Text.RegularExpressions;
     #region Socket Code
     private static Socket ConnectSocket(string server, int port)
     {
-        // Port 0 or below skips name resolution entirely and returns null. This happens when
-        // SetWcfPort finds neither registry value, because Convert.ToInt32(null) gives 0.
+        // Port 0 or below skips name resolution entirely and returns null.
         if (port > 0)
         {
             try
