@@ -83,7 +83,14 @@ namespace Obrotro.Cds.ADSupport
             {
                 // Only COM errors are wrapped here. An ADSupportException from
                 // VerifyBaseOUStructure passes through unchanged and keeps its own error code.
+                // No instance is returned to dispose, so the entries bound so far are closed.
+                Dispose(true);
                 throw new ADSupportException(ADSupportError.InvalidBaseOU, bindingPath, comEx);
+            }
+            catch
+            {
+                Dispose(true);
+                throw;
             }
         }
 
@@ -140,16 +147,17 @@ namespace Obrotro.Cds.ADSupport
         protected virtual void Dispose(bool disposing)
         {
             // All three entries are non-null for any instance the constructor returned, because
-            // Find and the GUID bind either succeed or throw.
+            // Find and the GUID bind either succeed or throw. A failing constructor calls this
+            // with only those bound so far.
             if (disposing)
             {
-                m_serversGroup.Close();
+                m_serversGroup?.Close();
                 m_serversGroup = null;
 
-                m_serversContainer.Close();
+                m_serversContainer?.Close();
                 m_serversContainer = null;
 
-                m_baseOU.Close();
+                m_baseOU?.Close();
                 m_baseOU = null;
             }
         }
@@ -172,8 +180,8 @@ namespace Obrotro.Cds.ADSupport
                 // server's size limit can come back.
                 searcher.PageSize = 1000;
                 // Must use the same prefix that VerifyBaseOUStructure strips with
-                // FarmKeywordPrefix.
-                string farmKeyword = "XDFarm:" + m_farmFriendlyName;
+                // FarmKeywordPrefix. The name is escaped as an LDAP filter value (RFC 4515).
+                string farmKeyword = "XDFarm:" + m_farmFriendlyName.Replace("\\", "\\5c").Replace("*", "\\2a").Replace("(", "\\28").Replace(")", "\\29").Replace("\0", "\\00");
                 // All three keywords must be present on the same SCP.
                 searcher.Filter = "(&" +
                                       "(objectCategory=serviceConnectionPoint)" +
@@ -183,40 +191,44 @@ namespace Obrotro.Cds.ADSupport
                                   ")";
                 searcher.SearchScope = SearchScope.Subtree;
 
-                SearchResultCollection search = searcher.FindAll();
-                foreach (SearchResult res in search)
+                using (SearchResultCollection search = searcher.FindAll())
                 {
-                    ADControllerInfo temp = new ADControllerInfo();
-                    // An SCP without a url attribute still yields an entry, with no endpoints.
-                    // Only the first url value is read.
-                    if (res.Properties.Contains("url"))
+                    foreach (SearchResult res in search)
                     {
-                        temp.ControllerRegistrarInfo.Clear();
-                        temp.ControllerRegistrarInfo.AddRange(StringToRegistrarEndpointInfoList(res.Properties["url"][0].ToString()));
+                        ADControllerInfo temp = new ADControllerInfo();
+                        // An SCP without a url attribute still yields an entry, with no endpoints.
+                        // Only the first url value is read.
+                        if (res.Properties.Contains("url"))
+                        {
+                            temp.ControllerRegistrarInfo.Clear();
+                            temp.ControllerRegistrarInfo.AddRange(StringToRegistrarEndpointInfoList(res.Properties["url"][0].ToString()));
+                        }
+
+                        try
+                        {
+                            // The SCP's name attribute is used as a GUID and bound in the same
+                            // <GUID=...> form.
+                            String ldapPath = String.Format(CultureInfo.InvariantCulture, @"{0}<GUID={1}>", ADSupportConstants.LdapPrefix, res.Properties["name"][0].ToString());
+                            using (DirectoryEntry entry = new DirectoryEntry(ldapPath))
+                            {
+                                entry.RefreshCache();
+
+
+                                // Substring(3) drops the "CN=" from the RDN, so CN=DDC01 gives DDC01.
+                                temp.ControllerName = entry.Name.ToString().Substring(3);
+                                temp.ControllerDN = entry.Properties["distinguishedName"].Value.ToString();
+                                // Both properties are read through Value.ToString(), so each must be
+                                // present on the controller object.
+                                temp.ControllerDns = entry.Properties["dNSHostName"].Value.ToString();
+                            }
+                            // Added only after every property read succeeds, so a partly filled entry
+                            // is never returned.
+                            controllers.Add(temp);
+                        }
+
+                        catch (DirectoryServicesCOMException)
+                        { }
                     }
-
-                    try
-                    {
-                        // The SCP's name attribute is used as a GUID and bound in the same
-                        // <GUID=...> form.
-                        String ldapPath = String.Format(CultureInfo.InvariantCulture, @"{0}<GUID={1}>", ADSupportConstants.LdapPrefix, res.Properties["name"][0].ToString());
-                        DirectoryEntry entry = new DirectoryEntry(ldapPath);
-                        entry.RefreshCache();
-
-
-                        // Substring(3) drops the "CN=" from the RDN, so CN=DDC01 gives DDC01.
-                        temp.ControllerName = entry.Name.ToString().Substring(3);
-                        temp.ControllerDN = entry.Properties["distinguishedName"].Value.ToString();
-                        // Both properties are read through Value.ToString(), so each must be
-                        // present on the controller object.
-                        temp.ControllerDns = entry.Properties["dNSHostName"].Value.ToString();
-                        // Added only after every property read succeeds, so a partly filled entry
-                        // is never returned.
-                        controllers.Add(temp);
-                    }
-
-                    catch (DirectoryServicesCOMException)
-                    { }
                 }
 
             }
@@ -298,42 +310,44 @@ namespace Obrotro.Cds.ADSupport
 
 
                 // Find the farm SCP and check if it has all required keywords.
-                DirectoryEntry registrationAuthoritiesTemp = m_baseOU.Children.Find(ADSupportConstants.FarmScpCommonName);
-                PropertyValueCollection keywords = registrationAuthoritiesTemp.Properties["keywords"];
-                if (!keywords.Contains(ADSupportConstants.XenDesktopGuidKeyword))
+                using (DirectoryEntry registrationAuthoritiesTemp = m_baseOU.Children.Find(ADSupportConstants.FarmScpCommonName))
                 {
-                    throw new ADSupportException(ADSupportError.InvalidBaseOUStructure, childEntryName, null);
-                }
-                if (!keywords.Contains(ADSupportConstants.XenDesktopGuidKeyword))
-                {
-                    throw new ADSupportException(ADSupportError.InvalidBaseOUStructure, childEntryName, null);
-                }
-                if (!keywords.Contains(ADSupportConstants.ObrotroVendorGuidKeyword))
-                {
-                    throw new ADSupportException(ADSupportError.InvalidBaseOUStructure, childEntryName, null);
-                }
-                if (!keywords.Contains(ADSupportConstants.ObrotroVendorGuidKeyword))
-                {
-                    throw new ADSupportException(ADSupportError.InvalidBaseOUStructure, childEntryName, null);
-                }
-
-                // Only the first keyword with the farm prefix counts. Its remainder becomes the
-                // friendly name, so XDFarm:Sales gives Sales.
-                bool foundFarmKeyword = false;
-                for (int i = 0; i < keywords.Count; i++)
-                {
-                    string keyword = keywords[i] as string;
-                    if (keyword.StartsWith(ADSupportConstants.FarmKeywordPrefix))
+                    PropertyValueCollection keywords = registrationAuthoritiesTemp.Properties["keywords"];
+                    if (!keywords.Contains(ADSupportConstants.XenDesktopGuidKeyword))
                     {
-                        m_farmFriendlyName = keyword.Substring(ADSupportConstants.FarmKeywordPrefix.Length);
-                        foundFarmKeyword = true;
-                        break;
+                        throw new ADSupportException(ADSupportError.InvalidBaseOUStructure, childEntryName, null);
                     }
-                }
+                    if (!keywords.Contains(ADSupportConstants.XenDesktopGuidKeyword))
+                    {
+                        throw new ADSupportException(ADSupportError.InvalidBaseOUStructure, childEntryName, null);
+                    }
+                    if (!keywords.Contains(ADSupportConstants.ObrotroVendorGuidKeyword))
+                    {
+                        throw new ADSupportException(ADSupportError.InvalidBaseOUStructure, childEntryName, null);
+                    }
+                    if (!keywords.Contains(ADSupportConstants.ObrotroVendorGuidKeyword))
+                    {
+                        throw new ADSupportException(ADSupportError.InvalidBaseOUStructure, childEntryName, null);
+                    }
 
-                if (!foundFarmKeyword)
-                {
-                    throw new ADSupportException(ADSupportError.InvalidBaseOUStructure, childEntryName, null);
+                    // Only the first keyword with the farm prefix counts. Its remainder becomes the
+                    // friendly name, so XDFarm:Sales gives Sales.
+                    bool foundFarmKeyword = false;
+                    for (int i = 0; i < keywords.Count; i++)
+                    {
+                        string keyword = keywords[i] as string;
+                        if (keyword.StartsWith(ADSupportConstants.FarmKeywordPrefix))
+                        {
+                            m_farmFriendlyName = keyword.Substring(ADSupportConstants.FarmKeywordPrefix.Length);
+                            foundFarmKeyword = true;
+                            break;
+                        }
+                    }
+
+                    if (!foundFarmKeyword)
+                    {
+                        throw new ADSupportException(ADSupportError.InvalidBaseOUStructure, childEntryName, null);
+                    }
                 }
             }
             catch (System.DirectoryServices.DirectoryServicesCOMException ex)

@@ -12,8 +12,8 @@ namespace Obrotro.Cds.ADSupport
     internal class ADProvider : IADSupportProvider
     {
         /// <summary>
-        /// Holds the farm from the last lookup; each lookup replaces it, and a failed lookup sets
-        /// it to null.
+        /// Holds the farm from the last lookup; each lookup disposes and replaces it, and a failed
+        /// lookup sets it to null.
         /// </summary>
         private ADFarm m_farm;
 
@@ -53,6 +53,11 @@ namespace Obrotro.Cds.ADSupport
             if (String.IsNullOrEmpty(farmGuid))
             {
                 throw new ArgumentNullException("farmGuid");
+            }
+
+            if (this.m_farm != null)
+            {
+                this.m_farm.Dispose();
             }
 
             try 
