@@ -119,6 +119,7 @@ namespace ClientIP
                             // Bytes 2 to 5 are printed as dotted IPv4, so 10,0,0,5 at those
                             // positions gives 10.0.0.5.
                             wfsession.IpAddress = wfca.Address[2] + "." + wfca.Address[3] + "." + wfca.Address[4] + "." + wfca.Address[5];
+                            WFFreeMemory(buffer);
                         } 
 
                         // Format: session id, state, station name and client address, separated by

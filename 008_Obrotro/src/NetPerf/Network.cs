@@ -214,27 +214,28 @@ namespace NetPerf
 		{
 			get
 			{
-				// Unlike the other accessors this one reads without networkLock, so it can race
-				// with MergeNewDataPoints.
-				if (averageLatency == null)
+				lock (networkLock)
 				{
-					return -1;
-				}
-				else
-				{
-					try
+					if (averageLatency == null)
 					{
-						return (long)averageLatencyHistory.Last();
+						return -1;
 					}
-					catch (ArgumentNullException ane)
+					else
 					{
-						Trace.WriteLine("Fail to get current average latency " + ane.Message);
-						return 0;
-					}
-					catch (InvalidOperationException ioe)
-					{
-						Trace.WriteLine("Fail to get current average latency " + ioe.Message);
-						return 0;
+						try
+						{
+							return (long)averageLatencyHistory.Last();
+						}
+						catch (ArgumentNullException ane)
+						{
+							Trace.WriteLine("Fail to get current average latency " + ane.Message);
+							return 0;
+						}
+						catch (InvalidOperationException ioe)
+						{
+							Trace.WriteLine("Fail to get current average latency " + ioe.Message);
+							return 0;
+						}
 					}
 				}
 			}

@@ -510,8 +510,8 @@ namespace XdPing
 			if (isDDC)
 			{
 				Object value = Microsoft.Win32.Registry.GetValue( @"HKEY_LOCAL_MACHINE\SOFTWARE\Obrotro\DesktopServer", "XmlServicesPort", null);
-				// Convert.ToInt32(null) returns 0, so a missing XmlServicesPort value makes the
-				// check below test port 0.
+				// Convert.ToInt32(null) returns 0, so a missing XmlServicesPort value gives port 0,
+				// and as with the WCF port the check below is skipped.
 				this.XML_PORT_NUM = System.Convert.ToInt32(value);
 				Console.WriteLine("  Obrotro XML_PORT_NUM Service port : " + XML_PORT_NUM );
 			}
@@ -567,7 +567,7 @@ namespace XdPing
 				}
 			}
 
-			if (isDDC)
+			if (isDDC && this.XML_PORT_NUM != 0)
 			{
 				bool isEnabled = this.CheckPortOnFirewall(this.XML_PORT_NUM, ports);
 				Console.WriteLine("  Obrotro XML Service port : {0} = {1}\n", this.XML_PORT_NUM, isEnabled ? "ENABLE" : "DISABLE");

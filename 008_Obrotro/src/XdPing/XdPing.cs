@@ -2092,6 +2092,7 @@ using System.Text.RegularExpressions;
             }
             catch (SocketException e)
             {
+                s.Close();
                 Console.Write(AddToSummary(string.Format("      Service = Communication error: <{0}>", DecodeSocketException(e)), DISPLAY_ERROR_TYPE_ERROR));
                 ShowError();
             }
@@ -2121,8 +2122,10 @@ using System.Text.RegularExpressions;
         if (ep is IPEndPoint)
         {
             IPAddress ipa = ((IPEndPoint)ep).Address;
-            // This lookup only finds addresses that ShowNICs recorded earlier in this run.
-            NetworkInterface nic = IPtoNIC[ipa];
+            // This lookup only finds addresses that ShowNICs recorded earlier in this run; any
+            // other address leaves nic null.
+            NetworkInterface nic;
+            IPtoNIC.TryGetValue(ipa, out nic);
             if (nic != null)
             {
                 return String.Format("{0} (\"{1}\")", ipa.ToString(), nic.Name);
@@ -2169,14 +2172,26 @@ using System.Text.RegularExpressions;
             {
                 IPHostEntry hostEntry = Dns.GetHostEntry(server);
                 // Resolved addresses are tried in order and the first connected socket is
-                // returned. A Connect that fails throws and is handled below, which returns null.
+                // returned. A socket that fails to connect is closed and the next address tried;
+                // a failure on the last address is handled below, which returns null.
                 for (int i = 0; i < hostEntry.AddressList.Length; i++)
                 {
                     IPEndPoint hostEndPoint = new IPEndPoint(hostEntry.AddressList[i], port);
 
                     // Create the new socket for the given IP and port
                     Socket tempSocket = new Socket(hostEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-                    tempSocket.Connect(hostEndPoint);
+                    try
+                    {
+                        tempSocket.Connect(hostEndPoint);
+                    }
+                    catch (SocketException)
+                    {
+                        tempSocket.Close();
+                        if (i == hostEntry.AddressList.Length - 1)
+                        {
+                            throw;
+                        }
+                    }
 
                     if (tempSocket.Connected)
                     {

@@ -59,17 +59,17 @@ namespace XdPing.Events
              
             ObjectQuery osQuery = new ObjectQuery(sQurry);
 
-            ManagementObjectSearcher mos = new ManagementObjectSearcher(managementScope, osQuery);
-
-            ManagementObjectCollection moc = mos.Get();
-
-            foreach (ManagementObject mo in moc)
+            using (ManagementObjectSearcher mos = new ManagementObjectSearcher(managementScope, osQuery))
+            using (ManagementObjectCollection moc = mos.Get())
             {
-                System.Console.WriteLine("Computer Name : {0}", mo["csname"]);
-                System.Console.WriteLine("Windows Directory : {0}", mo["WindowsDirectory"]);
-                System.Console.WriteLine("Operating System: {0}", mo["Caption"]);
-                System.Console.WriteLine("Version: {0}", mo["Version"]);
-                System.Console.WriteLine("Manufacturer : {0}", mo["Manufacturer"]);
+                foreach (ManagementObject mo in moc)
+                {
+                    System.Console.WriteLine("Computer Name : {0}", mo["csname"]);
+                    System.Console.WriteLine("Windows Directory : {0}", mo["WindowsDirectory"]);
+                    System.Console.WriteLine("Operating System: {0}", mo["Caption"]);
+                    System.Console.WriteLine("Version: {0}", mo["Version"]);
+                    System.Console.WriteLine("Manufacturer : {0}", mo["Manufacturer"]);
+                }
             }
         }
 
