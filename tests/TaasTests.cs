@@ -105,6 +105,31 @@ namespace Tests
             user.CreateKey("second", out second);
             user.GetKey(out list);
             Assert.Equal("{ \"keys\": [" + first + ", " + second + "] }", list);
+
+            // Through the user's proxy: a listener that takes the request and answers it. A loopback
+            // site would bypass any proxy, so the site is named by 0.0.0.0.
+            TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            user.TaasSiteAddress = "http://0.0.0.0:1/";
+            user.SetProxyStrategy(new ProxyStrategy(ProxyMode.User, "http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port + "/", null));
+            string requestLine = null;
+            Thread answer = new Thread(() =>
+            {
+                using (TcpClient client = proxy.AcceptTcpClient())
+                {
+                    StreamReader reader = new StreamReader(client.GetStream());
+                    requestLine = reader.ReadLine();
+                    while (reader.ReadLine() != "") { }
+                    byte[] reply = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 7\r\nConnection: close\r\n\r\nproxied");
+                    client.GetStream().Write(reply, 0, reply.Length);
+                }
+            }) { IsBackground = true };
+            answer.Start();
+            user.GetKey(out list);
+            answer.Join();
+            proxy.Stop();
+            Assert.Equal("POST http://0.0.0.0:1/upload/key/get/ HTTP/1.1", requestLine);
+            Assert.Equal("proxied", list);
         }
 
         [Fact]
@@ -123,7 +148,9 @@ namespace Tests
             string key;
             LogIn().CreateKey("tests", out key);
             key = Regex.Match(key, "\"key\": \"(\\w+)\"").Groups[1].Value;
-            string file = MakeFile(3 * 256 * 1024 + 5);
+            // A name with "&" goes into the manifest as text.
+            string file = Path.Combine(folder, "a & b.bin");
+            File.Move(MakeFile(3 * 256 * 1024 + 5), file);
             // No cookies: the key alone lets the upload in.
             TaasUploadClient upload = new TaasUploadClient(site, key, new CookieContainer(), "1", file, "tests", "a & b");
             upload.Go();
@@ -151,6 +178,20 @@ namespace Tests
             UploadWhole(upload, file);
         }
 
+        [Fact]
+        public void AChunkReadShortIsReadAgainOnGo()
+        {
+            string file = MakeFile(3 * 256 * 1024);
+            byte[] whole = File.ReadAllBytes(file);
+            TaasUploadClient upload = new TaasUploadClient(site, LogIn().GetAuthCookies(), "1", file, "tests", "short");
+            File.WriteAllBytes(file, whole.Take(2 * 256 * 1024 + 5).ToArray());
+            upload.Go();
+            WaitFor(upload.CanGo);
+            Assert.Equal("Error", upload.GetStatus());
+            File.WriteAllBytes(file, whole);
+            UploadWhole(upload, file);
+        }
+
         /// <summary>
         /// Three rounds of Go and Stop on one client, each Stop given a Pause pauseFirst ms before it
         /// unless pauseFirst is negative, then a whole upload. A Stop that a pass misses, or that
@@ -158,8 +199,9 @@ namespace Tests
         /// </summary>
         void StopAndStartAgain(int pauseFirst)
         {
-            string file = MakeFile(24 * 256 * 1024);
-            TaasUploadClient upload = new TaasUploadClient(site, LogIn().GetAuthCookies(), "1", file, "tests", "stop");
+            string file = MakeFile(24 * 256 * 1024), usage;
+            TaasUserInfo user = LogIn();
+            TaasUploadClient upload = new TaasUploadClient(site, user.GetAuthCookies(), "1", file, "tests", "stop");
             for (int round = 0; round < 3; round++)
             {
                 upload.Go();
@@ -174,6 +216,9 @@ namespace Tests
                 Assert.Equal("Stop", upload.GetStatus());
                 Assert.Equal(0, upload.GetProgress());
                 Assert.Null(Stored(file));
+                // The server's upload is cancelled too.
+                user.GetWorkspaceUsage(out usage);
+                Assert.Equal("{ \"uploads\": 0, \"used\": 0 }", usage);
             }
             UploadWhole(upload, file);
         }

@@ -115,7 +115,7 @@ namespace TaasWebServiceClient
         /// <param name="res"></param>
         public void GetKey(out string res)
         {
-            HttpWebRequest data = WebRequest.Create(TaasSiteAddress + @"upload/key/get/") as HttpWebRequest;
+            HttpWebRequest data = proxyStrategy.CreateHttpWebRequestWithProperProxy(new Uri(TaasSiteAddress + @"upload/key/get/"));
             data.CookieContainer = authCookies;
             data.ContentType = @"application/x-www-form-urlencoded";
             // The body is always the single form field "req=datalist".
@@ -133,7 +133,7 @@ namespace TaasWebServiceClient
         public int CreateKey(string format, out string msg)
         {
             return SendWebRequest(TaasSiteAddress 
-                + @"upload/key/new/?name=" + format, out msg);
+                + @"upload/key/new/?name=" + HttpUtility.UrlEncode(format), out msg);
         }
 
         public void GetWorkspaceUsage(out string res) 

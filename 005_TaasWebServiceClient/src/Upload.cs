@@ -391,6 +391,10 @@ namespace TaasWebServiceClient
         {
             if (!this.disposed)
             {
+                if (disposing)
+                {
+                    this.shaChunk.Dispose();
+                }
                 this.disposed = true;
             }
         }
@@ -537,7 +541,7 @@ namespace TaasWebServiceClient
             try
             {
                 string template = "<?xml version=\"1.0\" encoding=\"utf-8\"?><UploadRequest><UploadManifest class=\"{0}\"><product/><version/><size>{1}</size><filename>{2}</filename><sr>{3}</sr><ClientSrc>{4}</ClientSrc><TimeZone>{5}</TimeZone><description>{6}</description></UploadManifest></UploadRequest>";
-                string manifest = string.Format(template, "taas", this.fileSize, Path.GetFileName(this.fileName), this.cid, this.src, this.timeZone, this.desc);
+                string manifest = string.Format(template, "taas", this.fileSize, HttpUtility.HtmlEncode(Path.GetFileName(this.fileName)), this.cid, this.src, this.timeZone, this.desc);
                 byte[] data = Encoding.UTF8.GetBytes(manifest);
 
                 string postData = this.SendData(sendUrl, data, data.Length);
@@ -691,6 +695,11 @@ namespace TaasWebServiceClient
                     if (len != (idx < (this.totChunkNum - 1) ? TaasUploadClient.CHUNKSIZE : ((this.fileSize - 1) % TaasUploadClient.CHUNKSIZE + 1)))
                     {
                         this.chunkDataManager.Free(chunk);
+                        if (newChunk)
+                        {
+                            // As for a file that can't be opened, the chunk is read again on the next run.
+                            this.nextChunkIdx = idx;
+                        }
 
                         this.errorMessage = "Failed reading file: " + this.fileName;
                         if (this.status == TaasUploadClient.STATUSRUNNING || this.status == TaasUploadClient.STATUSPAUSE)
@@ -889,9 +898,9 @@ namespace TaasWebServiceClient
             string tmpData = string.Empty;
             int retry = 0;
             // An attempt starts only while status is RUNNING, so Pause or Stop ends retrying after
-            // the current attempt. Leaving the loop any way other than 200 or 202 throws
-            // UploadException with the last message.
-            while ((this.status == TaasUploadClient.STATUSRUNNING && retry < this.networkRetry))
+            // the current attempt; only the kill request (len 0) is sent after Stop. Leaving the
+            // loop any way other than 200 or 202 throws UploadException with the last message.
+            while (((this.status == TaasUploadClient.STATUSRUNNING || len == 0) && retry < this.networkRetry))
             {
                 try
                 {

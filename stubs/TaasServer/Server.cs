@@ -1,5 +1,6 @@
 // Stand-in for the upload web service that 005_TaasWebServiceClient talks to: log-in with a
-// session cookie, legal terms, upload keys, workspace usage and chunked uploads, on 127.0.0.1.
+// session cookie, legal terms, upload keys, workspace usage, chunked uploads and cancelling one, on
+// 127.0.0.1.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -173,6 +174,13 @@ namespace TaasServer
                     uploads[id] = new Upload { FileName = Path.GetFileName(manifest["filename"].InnerText), Size = long.Parse(manifest["size"].InnerText) };
                     reply = "<?xml version=\"1.0\" encoding=\"utf-8\"?><UploadResponse><uuid>" + id + "</uuid></UploadResponse>";
                     return 200;
+            }
+            // A kill names its upload by tid among the name=value pairs that follow the site address.
+            string kill = HttpUtility.ParseQueryString(path.TrimStart('/'))["tid"];
+            if (kill != null && uploads.Remove(kill))
+            {
+                reply = "Ok";
+                return 200;
             }
             Upload upload;
             id = path.StartsWith("/api/uploads/") ? path.Substring(13).TrimEnd('/') : string.Empty;
