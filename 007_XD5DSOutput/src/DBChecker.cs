@@ -42,6 +42,7 @@ class DBChecker
 
             string dbname = strConnection.Substring(nStart, nEnd - nStart);
 
+            SqlConnection conn = null;
             try
             {
                 // Enter and Exit bracket a successful run in the trace. An Enter with no Exit
@@ -50,7 +51,7 @@ class DBChecker
 
                 // Each call opens its own connection, so the script runs in a new session with the
                 // client's default SET options. This is why it switches ansi_warnings itself.
-                SqlConnection conn = new SqlConnection(strConnection);
+                conn = new SqlConnection(strConnection);
 
                 string runScript = null;
                 // Only the first character decides. Any version starting with '7' gets
@@ -96,6 +97,7 @@ class DBChecker
                 // and console with the "DBChecker -> " prefix and turns into a null result.
                 trace.TraceEvent(TraceEventType.Error, 0, "DBChecker -> " + ex.Message);
                 System.Console.WriteLine("DBChecker -> " + ex.Message);
+                if (conn != null) conn.Close();
             };
             // Null tells the caller the script did not run to completion.
             return null;
@@ -128,6 +130,7 @@ class DBChecker
                 // Only the console line adds ex.TargetSite, the method the exception was thrown
                 // from. The trace line carries just the message.
                 System.Console.WriteLine("GetSchemaVersion - >{0} in {1}", ex.Message, ex.TargetSite);
+                conn.Close();
             };
             // Null here means the try failed. A query that ran on an empty table gives an empty
             // string instead.
@@ -162,6 +165,7 @@ class DBChecker
                 // failures read alike.
                 trace.TraceEvent(TraceEventType.Error, 0, "GetSchemaVersion - >" + ex.Message);
                 System.Console.WriteLine("GetSchemaVersion - >{0} in {1}", ex.Message, ex.TargetSite);
+                conn.Close();
             };
             return schemaVersion;
         }
@@ -669,7 +673,7 @@ end
 select @n = (select count(*)
                from chb_Config.Workers CW with (tablock)
                  inner join chb_State.Workers SW
-                         on SW.Uid = SW.Uid
+                         on CW.Uid = SW.Uid
                  left outer join chb_State.HypervisorConnections HC
                               on CW.HypervisorConnectionUid = HC.Uid
               where ((CW.HypervisorConnectionUid is null) and
@@ -855,7 +859,7 @@ select @n = (select count(*)
                  inner join chb_Config.Workers CW
                          on CW.Uid = PMA.WorkerUid
                  inner join chb_State.Workers SW
-                         on SW.Uid = PMA.Uid
+                         on SW.Uid = PMA.WorkerUid
               where PMA.HypervisorConnectionUid <> CW.HypervisorConnectionUid
                  or SW.PowerState = @PSUnmanaged);
 if @n > 0 begin
@@ -1507,7 +1511,7 @@ print '';
                                         select @n = (select count(*)
                                                        from chb_Config.Workers CW with (tablock)
                                                          inner join chb_State.Workers SW
-                                                                 on SW.Uid = SW.Uid
+                                                                 on CW.Uid = SW.Uid
                                                          left outer join chb_State.HypervisorConnections HC
                                                                       on CW.HypervisorConnectionUid = HC.Uid
                                                       where ((CW.HypervisorConnectionUid is null) and
@@ -1693,7 +1697,7 @@ print '';
                                                          inner join chb_Config.Workers CW
                                                                  on CW.Uid = PMA.WorkerUid
                                                          inner join chb_State.Workers SW
-                                                                 on SW.Uid = PMA.Uid
+                                                                 on SW.Uid = PMA.WorkerUid
                                                       where PMA.HypervisorConnectionUid <> CW.HypervisorConnectionUid
                                                          or SW.PowerState = @PSUnmanaged);
                                         if @n > 0 begin
