@@ -34,11 +34,12 @@ namespace XD5DSOutput
         /// </summary>
         public void QueryDB(string strSQL, string strConnection,int Mode)
         {
+            SqlDataReader myReader = null;
+            SqlConnection myConnection = null;
             try
             {
                 trace.TraceEvent(TraceEventType.Information, 0, "Entering QueryDB");
-                SqlDataReader myReader = null;
-                SqlConnection myConnection = new SqlConnection(strConnection);
+                myConnection = new SqlConnection(strConnection);
                 SqlCommand myCommand = new SqlCommand(strSQL, myConnection);
                 string strColumns = "";
                 string strRow = "";
@@ -119,8 +120,8 @@ namespace XD5DSOutput
                     Datalog.Flush();
 
                 }
-                // Reader, connection and file are closed only on the success path; an exception
-                // jumps to the catch with them still open.
+                // Reader, connection and file are closed here on success and in the catch on an
+                // exception.
                 if (myReader != null) myReader.Close();
                 if (myConnection != null) myConnection.Close();
                 // Closes the output file, so a DBHandler writes the result of one QueryDB call
@@ -133,6 +134,9 @@ namespace XD5DSOutput
             {
                 trace.TraceEvent(TraceEventType.Error, 0, "Query " + strSQL + " - >" + ex.Message);
                 Console.WriteLine("QueryDB - >" + ex.Message);
+                if (myReader != null) myReader.Close();
+                if (myConnection != null) myConnection.Close();
+                if (Datalog != null) Datalog.Close();
             }
         }
 
@@ -220,6 +224,8 @@ namespace XD5DSOutput
             {
                 trace.TraceEvent(TraceEventType.Error, 0, "GetDBTables Error - >" + ex.Message);
                 Console.WriteLine("GetDBTables Error - >{0} in {1}", ex.Message, ex.TargetSite);
+                if (myreader != null) myreader.Close();
+                myConnection.Close();
             }
 
 
@@ -254,6 +260,7 @@ namespace XD5DSOutput
             {
                 trace.TraceEvent(TraceEventType.Error, 0, "GetSchemaVersion - >" + ex.Message);
                 Console.WriteLine("GetSchemaVersion - >{0} in {1}", ex.Message, ex.TargetSite);
+                myConnection.Close();
                 return string.Empty;
             }
 
