@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
 using System.Reflection;
+using System.Text;
 using Xunit;
 
 namespace Tests
@@ -117,6 +120,43 @@ namespace Tests
             var kept = ZipStatistics("sqlstats");
             Assert.Empty(kept.Item1);
             Assert.Equal(Statistics, kept.Item2);
+        }
+
+        /// <summary>
+        /// Hands the update check its version manifest from memory in place of the https address.
+        /// </summary>
+        class Manifest : WebRequest, IWebRequestCreate
+        {
+            WebRequest IWebRequestCreate.Create(Uri uri) { return this; }
+            public override ICredentials Credentials { get; set; }
+            public override WebResponse GetResponse() { return new Response(); }
+
+            class Response : WebResponse
+            {
+                public override Stream GetResponseStream()
+                {
+                    return new MemoryStream(Encoding.UTF8.GetBytes("<Tools><XDDBDiag.exe version=\"1.5\" /><ArticleUrl>https://updates.example/article</ArticleUrl></Tools>"));
+                }
+            }
+        }
+
+        [Fact]
+        public void DottedLatestVersionIsReadAlikeUnderACommaCulture()
+        {
+            WebRequest.RegisterPrefix("https://updates.example/", new Manifest());
+            Type update = Assembly.Load("XDDBDiag").GetType("XD5DSOutput.VersionUpdate");
+            object latest = Activator.CreateInstance(update);
+            CultureInfo current = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True((bool)update.GetMethod("IsCurrentVersion").Invoke(latest, new object[] { 2.0 }));
+                Assert.Equal(1.5, update.GetField("latestversion").GetValue(latest));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = current;
+            }
         }
     }
 }

@@ -28,12 +28,13 @@ namespace XD5DSOutput
         {
 
             string urlElementInnerText = "NA";
+            XmlTextReader reader = null;
 
             try
             {
 
                 string version = "";
-                XmlTextReader reader = new XmlTextReader("https://updates.example/tools/XDDbDiag/version.xml");
+                reader = new XmlTextReader("https://updates.example/tools/XDDbDiag/version.xml");
                 reader.DtdProcessing = DtdProcessing.Ignore;
 
                 while (!reader.EOF)
@@ -45,7 +46,7 @@ namespace XD5DSOutput
                     {
 
                         version = reader.GetAttribute("version");
-                        this.latestversion = Convert.ToDouble(version);
+                        this.latestversion = Convert.ToDouble(version, System.Globalization.CultureInfo.InvariantCulture);
 
 
                     }
@@ -79,7 +80,12 @@ namespace XD5DSOutput
             catch (Exception ex)
             {
                 Console.WriteLine("UpdateVersion Error {0}", ex.Message);
+                this.updateurl = "NA";
                 return false;
+            }
+            finally
+            {
+                if (reader != null) reader.Close();
             }
 
 
