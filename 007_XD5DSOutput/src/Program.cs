@@ -457,7 +457,7 @@ namespace XD5DSOutput
 
                 // Three or four arguments build the connection from server and database; five join
                 // the third and fourth with a space to allow a database name containing one space.
-                if (args.Length <= 4)
+                if (args.Length == 3 || args.Length == 4)
                 {
 
 
