@@ -1,8 +1,10 @@
 using System;
 using System.CodeDom.Compiler;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Microsoft.CSharp;
 using Obrotro.Console.Common.IconConverter;
 using Xunit;
@@ -91,6 +93,33 @@ namespace Tests
         }
 
         [Fact]
+        public void IconLibraryReplacesALargerFile()
+        {
+            byte[][] icons = { MakeIco(16) };
+            string path = Write("a.icons", new byte[10000]);
+            IconLibrary.WriteIcons(path, icons);
+            var stream = new MemoryStream();
+            IconLibrary.WriteIcons(stream, icons);
+            Assert.Equal(stream.ToArray(), File.ReadAllBytes(path));
+        }
+
+        [Fact]
+        public void FileTypeGivesTheIconItsQuotedRegistryPathNames()
+        {
+            byte[] ico = MakeIco(16);
+            string folder = MonoRun.NewFolder(), store = Path.Combine(folder, "registry"), exe = Path.Combine(folder, "t.exe");
+            foreach (var (key, value) in new[] { (".zq", "Zq.File"), ("zq.file/defaulticon", "\"" + Write("a.ico", ico) + "\",0") })
+            {
+                Directory.CreateDirectory(Path.Combine(store, "ClassesRoot", key));
+                File.WriteAllText(Path.Combine(store, "ClassesRoot", key, "values.xml"), new XElement("values", new XElement("value", new XAttribute("name", ""), new XAttribute("type", "string"), value)).ToString());
+            }
+            var options = new CompilerParameters(new[] { typeof(ExtractIcon).Assembly.Location }) { GenerateExecutable = true, OutputAssembly = exe };
+            Assert.False(new CSharpCodeProvider().CompileAssemblyFromSource(options, "class P { static void Main() { System.Console.Write(System.Convert.ToBase64String(Obrotro.Console.Common.IconConverter.ExtractIcon.FromFileType(\".zq\")[0])); } }").Errors.HasErrors);
+            var env = new Dictionary<string, string> { ["MONO_REGISTRY_PATH"] = store, ["MONO_PATH"] = AppDomain.CurrentDomain.BaseDirectory };
+            Assert.Equal(Convert.ToBase64String(ico), MonoRun.Run(exe, folder, env));
+        }
+
+        [Fact]
         public void OptimizeAddsA32x32VgaImageOnce()
         {
             byte[] ico = FormatIco.OptimizeIco(MakeIco(48));
@@ -155,6 +184,8 @@ namespace Tests
             int Colors(Image image) => Enumerable.Range(0, 1024).Select(i => ((Bitmap)image).GetPixel(i % 32, i / 32).ToArgb()).Distinct().Count();
             Assert.InRange(Colors(ImageManipulation.ChangeColorDepth(Gradient(), 4)), 2, 16);
             Assert.Equal(2, Colors(ImageManipulation.ChangeColorDepth(Gradient(), 1)));
+            // An image with no opaque pixel stays transparent.
+            Assert.Equal(0, ((Bitmap)ImageManipulation.ChangeColorDepth(new Bitmap(8, 8), 4)).GetPixel(4, 4).ToArgb());
         }
     }
 }

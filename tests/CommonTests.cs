@@ -229,5 +229,34 @@ namespace Tests
             Assert.True(ADAccountModelSamEqualityComparer.Instance.Equals(new ADAccountModel { SamName = "ADMIN" }, new ADAccountModel { SamName = "admin" }));
             Assert.False(ADAccountModelSidEqualityComparer.Instance.Equals(user, machine));
         }
+
+        [Fact]
+        public void AccountsWithoutNamesGoIntoSetsByEitherComparer()
+        {
+            var accounts = new[] { new ADAccountModel { Sid = "S-1-5-21-7" }, new ADAccountModel { SamName = "jsmith" } };
+            Assert.Equal(2, new HashSet<ADAccountModel>(accounts, ADAccountModelSamEqualityComparer.Instance).Count);
+            Assert.Equal(2, new HashSet<ADAccountModel>(accounts, ADAccountModelSidEqualityComparer.Instance).Count);
+        }
+
+        [Fact]
+        public void WildcardsMatchTheWholeNameAndOtherCharactersStandForThemselves()
+        {
+            Assert.True("Report.txt".IsWildcardMatch("rep*.TXT"));
+            Assert.False("old report.txt.bak".IsWildcardMatch("rep*.txt"));
+            Assert.True("c++ (1).log".IsWildcardMatch("c++ (?).log"));
+        }
+
+        [Fact]
+        public void TwoWayDictionaryIndexersKeepBothMapsInverse()
+        {
+            var map = new TwoWayDictionary<string, int> { { "a", 1 }, { "b", 2 } };
+            map["a"] = 2;
+            Assert.Equal(new[] { "a=2" }, map.Select(p => p.Key + "=" + p.Value));
+            Assert.Equal(new[] { "2=a" }, map.Reverse.Select(p => p.Key + "=" + p.Value));
+            map[3] = "b";
+            map[2] = "b";
+            Assert.Equal(new[] { "b=2" }, map.Select(p => p.Key + "=" + p.Value));
+            Assert.Equal(new[] { "2=b" }, map.Reverse.Select(p => p.Key + "=" + p.Value));
+        }
     }
 }

@@ -12,7 +12,7 @@ namespace Obrotro.Console.Common
 
         public override int GetHashCode(ADAccountModel obj)
         {
-            if (obj == null) { return 0; }
+            if (obj == null || obj.SamName == null) { return 0; }
             // Hash and Equals both ignore case, keeping "Admin" and "ADMIN" in one bucket.
             return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.SamName);
         }

@@ -13,7 +13,7 @@ namespace Obrotro.Console.Common
 
         public override int GetHashCode(ADAccountModel obj)
         {
-            if (obj == null) { return 0; }
+            if (obj == null || obj.Sid == null) { return 0; }
             // Hashing must use the same case-insensitive comparer as Equals, or equal SIDs could
             // land in different buckets.
             return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Sid);

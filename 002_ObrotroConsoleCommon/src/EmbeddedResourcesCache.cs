@@ -14,19 +14,16 @@ namespace Obrotro.Console.Common
 
         public static EmbeddedResourceInfo GetEmbeddedResource(System.Enum iconId)
         {
-            if( !CachedDefaultIcons.ContainsKey(iconId))
+            // Every read is under the lock too, as a Dictionary may not be read while it is written.
+            lock (CachedDefaultIcons)
             {
-                lock (CachedDefaultIcons)
+                if(!CachedDefaultIcons.ContainsKey(iconId))
                 {
-                    // Checked again under the lock so each id is loaded and added once.
-                    if(!CachedDefaultIcons.ContainsKey(iconId))
-                    {
-                        CachedDefaultIcons.Add(iconId, EmbeddedResources.GetEmbeddedResource(iconId));
-                    }
+                    CachedDefaultIcons.Add(iconId, EmbeddedResources.GetEmbeddedResource(iconId));
                 }
-            }
 
-            return CachedDefaultIcons[iconId];
+                return CachedDefaultIcons[iconId];
+            }
         }
     }
 }

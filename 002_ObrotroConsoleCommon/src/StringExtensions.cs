@@ -83,9 +83,9 @@ namespace Obrotro.Console.Common
         {
             if (pattern.IsWildcardPattern())
             {
-                // Only the dot is escaped, so other regex metacharacters in the pattern keep their
-                // regex meaning. The regex has no anchors, so "a*" matches anywhere in "xay".
-                var regexPattern = pattern.Replace(".", "\\.").Replace("*", ".*").Replace("?", "(.{1,1})");
+                // Every regex metacharacter is escaped but the wildcards, and the regex is anchored, so
+                // like the plain comparison below it matches the whole name: "a*" matches "ab", not "xay".
+                var regexPattern = "^" + Regex.Escape(pattern).Replace("\\*", ".*").Replace("\\?", "(.{1,1})") + "$";
                 // A compiled regex is built again on every call, which is costly when this is
                 // called in a loop.
                 var re = new Regex(regexPattern, RegexOptions.IgnoreCase | RegexOptions.Compiled);

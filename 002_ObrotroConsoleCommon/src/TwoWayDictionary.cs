@@ -167,6 +167,9 @@ namespace Obrotro.Console.Common
 
             set
             {
+                // The key's old value and the value's old key go first, so the maps stay inverses.
+                Remove(key);
+                _reverse.Remove(value);
                 _atoB[key] = value;
                 _btoA[value] = key;
             }
@@ -184,6 +187,8 @@ namespace Obrotro.Console.Common
 
             set
             {
+                _reverse.Remove(key);
+                Remove(value);
                 _atoB[value] = key;
                 _btoA[key] = value;
             }

@@ -82,8 +82,9 @@ namespace Obrotro.Console.Common.IconConverter
             if (uri.IsFile)
                 return FromFile(uri.LocalPath, indexes);
             using (WebClient client = new WebClient())
+            using (Stream stream = client.OpenRead(uri))
             {
-                return FromStream(client.OpenRead(uri), indexes);
+                return FromStream(stream, indexes);
             }
         }
 
@@ -180,15 +181,15 @@ namespace Obrotro.Console.Common.IconConverter
                 if (String.IsNullOrEmpty(iconInfo))
                     return null;
             }
-            // DefaultIcon is read as "path,index". More than one comma is treated as unusable, and
-            // a missing or non-numeric index becomes 0.
+            // DefaultIcon is read as "path,index", the path perhaps in quotation marks. More than one
+            // comma is treated as unusable, and a missing or non-numeric index becomes 0.
             string[] defaultIcon = iconInfo.Split(',');
             if (defaultIcon.Length > 2)
                 return null;
             int iconIdx;
             if (defaultIcon.Length < 2 || !Int32.TryParse(defaultIcon[1].Trim(), out iconIdx))
                 iconIdx = 0;
-            IList<byte[]> icons = FromFile(defaultIcon[0].Trim(), iconIdx);
+            IList<byte[]> icons = FromFile(defaultIcon[0].Trim().Trim('"'), iconIdx);
             return icons.FirstOrDefault();
         }
 

@@ -28,7 +28,7 @@ namespace Obrotro.Console.Common.IconConverter
         /// <exception cref="ArgumentException">Invalid ICO data was contained in <paramref name="icons"/>.</exception>
         public static void WriteIcons(string fileName, IEnumerable<byte[]> icons)
         {
-            using (Stream outputStream = File.OpenWrite(fileName))
+            using (Stream outputStream = File.Create(fileName))
             {
                 WriteIcons(outputStream, icons);
             }

@@ -170,13 +170,12 @@ namespace Obrotro.Console.Common.IconConverter.ImageProcessing
             if (!(image is Bitmap bmp))
             {
                 bmp = new Bitmap(image);
-                image.Dispose();
             }
 
             Node octree = null;
             var reducibleNodes = new Node[9];
 
-            var bmpData = bmp.LockBits(new Rectangle(Point.Empty, bmp.Size), ImageLockMode.ReadOnly, bmp.PixelFormat);
+            var bmpData = bmp.LockBits(new Rectangle(Point.Empty, bmp.Size), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
             try
             {
                 for (var y = 0; y < bmp.Height; y++)
@@ -202,12 +201,17 @@ namespace Obrotro.Console.Common.IconConverter.ImageProcessing
             finally
             {
                 bmp.UnlockBits(bmpData);
+                // Only the copy made here is disposed; the caller's image stays the caller's.
+                if (bmp != image)
+                    bmp.Dispose();
             }
 
             var optimalPalette = new Color[1 << bpp];
             var idx = 0;
 
-            FillPalette(octree, optimalPalette, ref idx);
+            // An image with no opaque pixel leaves no tree, and the palette stays empty.
+            if (octree != null)
+                FillPalette(octree, optimalPalette, ref idx);
 
             return optimalPalette;
         }
