@@ -20,6 +20,7 @@ namespace Obrotro.Console.Common
 
         protected ConsoleUIErrorException(SerializationInfo serializationInfo, StreamingContext streamingContext) : base(serializationInfo, streamingContext)
         {
+            _details = serializationInfo.GetString(ReflectionUtilities.GetPropertyName<string>(() => Details));
         }
 
         public ConsoleUIErrorException([Localizable(true)] string message) : base(message)

@@ -126,7 +126,7 @@ namespace Obrotro.Console.Common
                     mre.Set();
                     // Waiting for the simulation to exit before writing target keeps a late
                     // simulated value from overwriting it.
-                    result.AsyncWaitHandle.WaitOne();
+                    fakeProgressAction.EndInvoke(result);
 
                     progress.ProgressValue = target;
                 }

@@ -132,7 +132,8 @@ namespace Obrotro.Console.Common
             lock (_lock)
             {
                 // The event is set before it is closed, to release threads waiting in Drain. A
-                // running worker still finishes the queued actions.
+                // running worker still finishes the queued actions. A second call does nothing.
+                if (IsDisposed) return;
                 IsDisposed = true;
                 _isEmpty.Set();
                 _isEmpty.Close();

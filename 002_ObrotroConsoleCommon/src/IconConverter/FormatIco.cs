@@ -85,8 +85,9 @@ namespace Obrotro.Console.Common.IconConverter
             if (iconInfo.CompareToResolution(size) == 0 && iconInfo.CompareToBpp(bpp) == 0)
                 return iconInfo;
             // create new.
-            Image image = iconInfo.ConvertToImage(size, bpp, false);
-            byte[] icon = ConvertIcon.ToIco(image, bpp == 4);
+            byte[] icon;
+            using (Image image = iconInfo.ConvertToImage(size, bpp, false))
+                icon = ConvertIcon.ToIco(image, bpp == 4);
             using (MemoryStream stream = new MemoryStream(icon))
             {
                 IconDir dirs = IconDir.FromStream(stream);

@@ -68,6 +68,7 @@ namespace Obrotro.Console.Common.IconConverter.ImageProcessing
             {
                 bmp.UnlockBits(inData);
                 result.UnlockBits(outData);
+                bmp.Dispose();
             }
 
             return result;

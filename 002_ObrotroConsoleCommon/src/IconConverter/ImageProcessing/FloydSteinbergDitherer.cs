@@ -41,7 +41,7 @@ namespace Obrotro.Console.Common.IconConverter.ImageProcessing
             if (y + 1 < bmd.Height)
             {
                 // Bottom left
-                if (x - 1 > 0)
+                if (x - 1 >= 0)
                 {
                     AffectNeighbor(bmd, diffR, diffG, diffB, diff + bmd.Stride - 4, 3);
                 }
