@@ -29,7 +29,7 @@ namespace XD5DSOutput
         
         /// <summary>
         /// Writes a header row of column names, then one comma-separated line per row, to Datalog,
-        /// flushing after each line. Values are not quoted, so commas inside text shift columns.
+        /// flushing after each line. A value with a comma, quote or line break is quoted.
         /// Errors are logged and written to the console, not rethrown. Mode is not read.
         /// </summary>
         public void QueryDB(string strSQL, string strConnection,int Mode)
@@ -88,7 +88,7 @@ namespace XD5DSOutput
                             strRow = strRow + str2 + ",";
                         }
                         else if (!DBNull.Value.Equals(myReader[i]))
-                            strRow = strRow + myReader[i].ToString() + ",";
+                            strRow = strRow + CsvValue(myReader[i].ToString()) + ",";
                         else strRow += ",";
                     } 
 
@@ -111,7 +111,7 @@ namespace XD5DSOutput
                         }
                         else
                         {
-                            strRow = strRow + myReader[i].ToString();
+                            strRow = strRow + CsvValue(myReader[i].ToString());
                         }
 
                      }
@@ -138,6 +138,16 @@ namespace XD5DSOutput
                 if (myConnection != null) myConnection.Close();
                 if (Datalog != null) Datalog.Close();
             }
+        }
+
+        /// <summary>
+        /// Quotes a value that holds a comma, a quote or a line break, doubling its quotes.
+        /// </summary>
+        private static string CsvValue(string value)
+        {
+            if (value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+                return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
 
         private void CreateOutputFile(String fileinfo )

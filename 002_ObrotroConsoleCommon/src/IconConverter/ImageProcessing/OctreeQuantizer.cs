@@ -170,6 +170,7 @@ namespace Obrotro.Console.Common.IconConverter.ImageProcessing
             if (!(image is Bitmap bmp))
             {
                 bmp = new Bitmap(image);
+                image.Dispose();
             }
 
             Node octree = null;
@@ -201,7 +202,7 @@ namespace Obrotro.Console.Common.IconConverter.ImageProcessing
             finally
             {
                 bmp.UnlockBits(bmpData);
-                // Only the copy made here is disposed; the caller's image stays the caller's.
+                // The copy made here is disposed too.
                 if (bmp != image)
                     bmp.Dispose();
             }
