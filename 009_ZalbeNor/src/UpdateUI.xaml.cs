@@ -23,6 +23,7 @@ namespace ZalbeNor
         private string strZipFile = null;
         private string strExpandPath = null;
         private string strBackupPath = null;
+        private string strLastBackupPath = null;
         private string strCurPath = null;
         private bool isDebug = false;
         private string[] strArgs = null;   
@@ -84,6 +85,7 @@ namespace ZalbeNor
 
             strArgs = args;
             Thread thread = new Thread(new ThreadStart(DoUpdate));
+            thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
         }    
         
@@ -114,6 +116,7 @@ namespace ZalbeNor
             int fileNum = 0;
             int waitTime = 0;
             fileNum = dirInfo.GetFiles("*.*", SearchOption.AllDirectories).Length;
+            Thread.Sleep(500);
             while (fileNum != dirInfo.GetFiles("*.*", SearchOption.AllDirectories).Length && waitTime < 10)
             {
                 fileNum = dirInfo.GetFiles("*.*", SearchOption.AllDirectories).Length;
@@ -151,7 +154,7 @@ namespace ZalbeNor
                     System.Reflection.MethodBase.GetCurrentMethod().Name,
                     System.DateTime.Now,
                     e.Message));
-                    continue;
+                    throw;
                 }
                 
             }
@@ -178,7 +181,7 @@ namespace ZalbeNor
                 {
                     try
                     {
-                        file.CopyTo(Path.Combine(destination.FullName, file.Name));
+                        file.CopyTo(Path.Combine(destination.FullName, file.Name), true);
                     }
                     catch (IOException e)
                     {
@@ -481,10 +484,10 @@ namespace ZalbeNor
             string programFile1 = 
                 Path.Combine(Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles)), @"Program Files (x86)\Obrotro\Scout");
             string programFile2 = 
-                Path.Combine(Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles)), @"Program Files (x86)\Obrotro\Scout");
+                Path.Combine(Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles)), @"Program Files\Obrotro\Scout");
 
             Trace.WriteLine("Program file1 = " + programFile1);
-            Trace.WriteLine("Program file2 = " + programFile1);
+            Trace.WriteLine("Program file2 = " + programFile2);
             Trace.WriteLine("Current path = " + Environment.CurrentDirectory);
 
             bool isMsiInstal =
@@ -627,6 +630,7 @@ namespace ZalbeNor
                 tmpBackup = pathbb + backupPostfix.ToString(CultureInfo.InvariantCulture);
                 backupPostfix++;
             }
+            strLastBackupPath = tmpBackup;
             try
             {
                 Directory.CreateDirectory(tmpBackup);
@@ -744,9 +748,10 @@ namespace ZalbeNor
 
             lvProgress.Items.Clear();
 
-            CopyDir(new DirectoryInfo(strBackupPath), new DirectoryInfo(strCurPath),true);
+            CopyDir(new DirectoryInfo(strLastBackupPath), new DirectoryInfo(strCurPath),true);
 
             Thread thread = new Thread(new ThreadStart(DoUpdate));
+            thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
 
             App.UpdateLogger(System.Reflection.MethodBase.GetCurrentMethod().Name, "Exit");
