@@ -30,7 +30,7 @@ namespace Obrotro.Console.Chrome
 
             if (child != null)
             {
-                // The offset is always within [-0.5, 0.5). The child keeps the full arrange size,
+                // The offset is always within (-0.5, 0.5]. The child keeps the full arrange size,
                 // so it may extend up to half a pixel past this element's bounds.
                 child.Arrange(new Rect((xSnap < 0.5) ? -xSnap : 1 - xSnap, (ySnap < 0.5) ? -ySnap : 1 - ySnap, arrangeSize.Width, arrangeSize.Height));
             }
