@@ -45,9 +45,9 @@ namespace Obrotro.Console.Common.IconConverter.ImageProcessing
                 for (var y = 0; y < bmp.Height; y++)
                     for (var x = 0; x < bmp.Width; x++)
                     {
-                        var diff = y * inData.Stride + x * 4;
+                        var offset = y * inData.Stride + x * 4;
 
-                        var color = Marshal.ReadInt32(inData.Scan0, diff);
+                        var color = Marshal.ReadInt32(inData.Scan0, offset);
                         var c = Color.FromArgb(color);
 
                         if (c.A == 0)
@@ -61,7 +61,7 @@ namespace Obrotro.Console.Common.IconConverter.ImageProcessing
                         }
 
                         FloydSteinbergDitherer.Disperse(inData, x, y, palette[ndx]);
-                        Marshal.WriteInt32(outData.Scan0, diff, palette[ndx].ToArgb());
+                        Marshal.WriteInt32(outData.Scan0, offset, palette[ndx].ToArgb());
                     }
             }
             finally

@@ -19,8 +19,8 @@ namespace Obrotro.Console.Common.IconConverter.ImageProcessing
         /// <param name="newColor">The new color of the pixel.</param>
         public static void Disperse(BitmapData bmd, int x, int y, Color newColor)
         {
-            var diff = y * bmd.Stride + x * 4;
-            var color = Marshal.ReadInt32(bmd.Scan0, diff);
+            var offset = y * bmd.Stride + x * 4;
+            var color = Marshal.ReadInt32(bmd.Scan0, offset);
 
             var c = Color.FromArgb(color);
 
@@ -34,7 +34,7 @@ namespace Obrotro.Console.Common.IconConverter.ImageProcessing
             // Straight right:
             if (x + 1 < bmd.Width)
             {
-                AffectNeighbor(bmd, diffR, diffG, diffB, diff + 4, 7);
+                AffectNeighbor(bmd, diffR, diffG, diffB, offset + 4, 7);
             }
 
             // Below:
@@ -43,16 +43,16 @@ namespace Obrotro.Console.Common.IconConverter.ImageProcessing
                 // Bottom left
                 if (x - 1 >= 0)
                 {
-                    AffectNeighbor(bmd, diffR, diffG, diffB, diff + bmd.Stride - 4, 3);
+                    AffectNeighbor(bmd, diffR, diffG, diffB, offset + bmd.Stride - 4, 3);
                 }
 
                 // Bottom straight
-                AffectNeighbor(bmd, diffR, diffG, diffB, diff + bmd.Stride, 5);
+                AffectNeighbor(bmd, diffR, diffG, diffB, offset + bmd.Stride, 5);
 
                 // Bottom right
                 if (x + 1 < bmd.Width)
                 {
-                    AffectNeighbor(bmd, diffR, diffG, diffB, diff + bmd.Stride + 4, 1);
+                    AffectNeighbor(bmd, diffR, diffG, diffB, offset + bmd.Stride + 4, 1);
                 }
             }
         }

@@ -183,8 +183,8 @@ namespace Obrotro.Console.Common.IconConverter.ImageProcessing
                 {
                     for (var x = 0; x < bmp.Width; x++)
                     {
-                        var diff = y * bmpData.Stride + x * 4;
-                        var color = System.Runtime.InteropServices.Marshal.ReadInt32(bmpData.Scan0, diff);
+                        var offset = y * bmpData.Stride + x * 4;
+                        var color = System.Runtime.InteropServices.Marshal.ReadInt32(bmpData.Scan0, offset);
 
                         var c = Color.FromArgb(color);
 
