@@ -74,8 +74,8 @@ namespace Obrotro.Console.Common
             // Zero means no limit, taken as the thread pool's maximum worker count.
             if (maxSimultaneous < 1)
             {
-                int minThreads;
-                ThreadPool.GetMaxThreads(out maxSimultaneous, out minThreads);
+                int completionPortThreads;
+                ThreadPool.GetMaxThreads(out maxSimultaneous, out completionPortThreads);
             }
 
             var exceptions = new List<Exception>();
