@@ -173,9 +173,9 @@ namespace Obrotro.Console.Common.ErrorReport
                 if (responseStream != null)
                 {
                     var serviceResponseSerializer = new XmlSerializer(typeof(ErrorResponse));
-                    var errorDump = (ErrorResponse)serviceResponseSerializer.Deserialize(responseStream);
+                    var errorResponse = (ErrorResponse)serviceResponseSerializer.Deserialize(responseStream);
 
-                    string url = errorDump.SupportUrl;
+                    string url = errorResponse.SupportUrl;
 
                     // A service-supplied link is returned only if it is an absolute http or https
                     // URL. Otherwise the fallback is used.
