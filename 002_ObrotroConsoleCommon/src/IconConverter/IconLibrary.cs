@@ -52,9 +52,8 @@ namespace Obrotro.Console.Common.IconConverter
             // leaving a partial library in outputStream.
             List<byte[]> iconArray = icons.ToList();
             int count = 0;
-            foreach (byte[] item in iconArray)
+            foreach (byte[] data in iconArray)
             {
-                byte[] data = item;
                 using (MemoryStream stream = new MemoryStream(data))
                 {
                     IconDir.FromStream(stream);
@@ -73,17 +72,15 @@ namespace Obrotro.Console.Common.IconConverter
                 // Data starts after the header and the table. For example, 3 icons put the first
                 // icon at 16 + 24 = 40.
                 int offset = 16 + 8 * count;
-                foreach (byte[] item in iconArray)
+                foreach (byte[] data in iconArray)
                 {
-                    byte[] data = item;
                     writer.Write(offset);
                     writer.Write(data.Length);
                     offset += data.Length;
                 }
                 // Step 2. Body
-                foreach (byte[] item in iconArray)
+                foreach (byte[] data in iconArray)
                 {
-                    byte[] data = item;
                     writer.Write(data);
                 }
             }

@@ -110,8 +110,7 @@ namespace Obrotro.Console.Common.IconConverter.Internal
             foreach (var idx in indexes)
                 if (idx < 0)
                 {
-                    var idx1 = -idx;
-                    yield return resTableEntries.First(entry => entry.Name == idx1);
+                    yield return resTableEntries.First(entry => entry.Name == -idx);
                 }
                 else yield return resTableEntries[idx];
         }
@@ -292,8 +291,7 @@ namespace Obrotro.Console.Common.IconConverter.Internal
 
                         foreach (var res in resourceInfoLst)
                         {
-                            var res1 = res;
-                            var iconDataBlock = iconResources.FirstOrDefault(entry => entry.Name == res1.Id);
+                            var iconDataBlock = iconResources.FirstOrDefault(entry => entry.Name == res.Id);
                             if (iconDataBlock == null)
                             {
                                 return;
