@@ -25,7 +25,7 @@ namespace Obrotro.Console.Common
             {
                 if (!_eventHandlers.TryGetValue(typeof (T), out handlerAsObject))
                 {
-                    _eventHandlers.Add(typeof(T), (object)handler);
+                    _eventHandlers.Add(typeof(T), handler);
                 }
                 else
                 {

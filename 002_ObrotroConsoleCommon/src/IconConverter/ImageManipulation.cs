@@ -127,7 +127,7 @@ namespace Obrotro.Console.Common.IconConverter
                 // Alpha is flattened before quantizing, because the palette result has no partial
                 // transparency.
                 sourceImage = ImageManipulation.RemoveAlpha(sourceImage);
-                return (Image)EuclideanQuantizer.Convert(sourceImage, dstBpp);
+                return EuclideanQuantizer.Convert(sourceImage, dstBpp);
             }
             return sourceImage;
         }

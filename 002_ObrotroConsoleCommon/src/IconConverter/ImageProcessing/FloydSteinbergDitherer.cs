@@ -27,9 +27,9 @@ namespace Obrotro.Console.Common.IconConverter.ImageProcessing
             if (c.A == 0)
                 return;
 
-            var diffR = (int)c.R - newColor.R;
-            var diffG = (int)c.G - newColor.G;
-            var diffB = (int)c.B - newColor.B;
+            var diffR = c.R - newColor.R;
+            var diffG = c.G - newColor.G;
+            var diffB = c.B - newColor.B;
 
             // Straight right:
             if (x + 1 < bmd.Width)
