@@ -63,7 +63,7 @@ namespace Obrotro.Console.Common.ErrorReport
                     dumpSerializer.Serialize(streamWriter, errorDump);
                 }
 
-                return postStream.ToArray(); ;
+                return postStream.ToArray();
             }
         }
 
@@ -77,8 +77,7 @@ namespace Obrotro.Console.Common.ErrorReport
         /// </summary>
         private ErrorDump GetErrorDump()
         {
-            var dump = new ErrorDump { errorId = ErrorId, component = Component, version = Version, ErrorData = ErrorData.Select(x => new ErrorData { name = x.Key, Text = new[] { x.Value } }).ToArray() };
-            return dump;
+            return new ErrorDump { errorId = ErrorId, component = Component, version = Version, ErrorData = ErrorData.Select(x => new ErrorData { name = x.Key, Text = new[] { x.Value } }).ToArray() };
         }
 
         /// <summary>
