@@ -105,13 +105,13 @@ namespace XADSInfo
         {
             string strConnection=null;
             string regKeyPath = @"HKEY_LOCAL_MACHINE\SOFTWARE\Obrotro\IMA";
-            string DB_driver = (string)Registry.GetValue(regKeyPath, "DatabaseDriver", null) ?? "";
+            string imaDriver = (string)Registry.GetValue(regKeyPath, "DatabaseDriver", null) ?? "";
             string db_Name = null;
             string db_Server = null;
             string db_driver = null;
             string db_failover = null;
-            Console.WriteLine("Driver = {0}", DB_driver);
-            trace.TraceEvent(TraceEventType.Verbose, 0, "Driver = {0}", DB_driver);
+            Console.WriteLine("Driver = {0}", imaDriver);
+            trace.TraceEvent(TraceEventType.Verbose, 0, "Driver = {0}", imaDriver);
             string dsn = (string)Registry.GetValue(regKeyPath, "DataSourceName", null);
             IniFile ini = new IniFile(dsn);
             db_Name = ini.IniReadValue("ODBC", "DATABASE");            
@@ -126,16 +126,16 @@ namespace XADSInfo
             trace.TraceEvent(TraceEventType.Start, 0, "GetDSNInfo"+log_info);
             dbname = db_Name;
             // An absent DatabaseDriver registry value is read as an empty, unsupported driver.
-            WriteDSNInfo(DB_driver.ToLower(), db_Server, db_Name, db_driver, db_failover);
+            WriteDSNInfo(imaDriver.ToLower(), db_Server, db_Name, db_driver, db_failover);
             // The comparison is case-insensitive because both sides are lowercased.
-            if (DB_driver.ToLower() == "imasql.dll")
+            if (imaDriver.ToLower() == "imasql.dll")
             {
                 strConnection = string.Format("Data Source={0};Initial Catalog={1};Integrated Security=True", db_Server, db_Name);
             }
             else
             {
-                Console.WriteLine("Unsupported IMA DS DRIVER {0}", DB_driver);
-                trace.TraceEvent(TraceEventType.Error, 0, "Unsupported IMA DS DRIVER "+DB_driver);
+                Console.WriteLine("Unsupported IMA DS DRIVER {0}", imaDriver);
+                trace.TraceEvent(TraceEventType.Error, 0, "Unsupported IMA DS DRIVER "+imaDriver);
             }
             return strConnection;
         }
@@ -254,7 +254,7 @@ namespace XADSInfo
         public string IniReadValue(string Section, string Key)
         {
             StringBuilder temp = new StringBuilder(255);
-            int i = GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
+            GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
             return temp.ToString();
 
         }
