@@ -110,7 +110,7 @@ namespace XADSInfo
         /// </summary>
         public void QueryDB(string strSQL, string strConnection)
         {
-            string logtime = null;
+            string isoDateFormat = null;
             try
             {
                 trace.TraceEvent(TraceEventType.Information, 0, "Entering QueryDB");
@@ -134,7 +134,7 @@ namespace XADSInfo
                 }
                 // ISO formatting is used only when this setting equals exactly "true", which is
                 // case-sensitive.
-                logtime = ConfigurationManager.AppSettings["EnableISODateFormat"];
+                isoDateFormat = ConfigurationManager.AppSettings["EnableISODateFormat"];
 
                 string lineHeader = "";
                 string lineOutput = "";
@@ -150,9 +150,9 @@ namespace XADSInfo
                 int i;
                 for (i = 0; i < dr.FieldCount - 1; i++)
                 {
-                    lineHeader += dr.GetName(i).ToString() + ",";
+                    lineHeader += dr.GetName(i) + ",";
                 }
-                lineHeader += dr.GetName(i).ToString();
+                lineHeader += dr.GetName(i);
                 this.Datalog.WriteLine(lineHeader);
                 this.Datalog.Flush();
 
@@ -175,7 +175,7 @@ namespace XADSInfo
                         }
                         else
                         {
-                            if (strDataType.Contains("datetime") && !System.DBNull.Value.Equals(dr[i]) && logtime == "true")
+                            if (strDataType.Contains("datetime") && !System.DBNull.Value.Equals(dr[i]) && isoDateFormat == "true")
                             {
                                 // The value goes through ToString and is then parsed back, which
                                 // depends on the current culture. The local time is converted to UTC
@@ -205,7 +205,7 @@ namespace XADSInfo
                         {
                             lineOutput += "0x" + BitConverter.ToString((byte[])dr[i]).Replace("-", "");
                         }
-                        else if (strDataType.Contains("datetime") && !System.DBNull.Value.Equals(dr[i]) && logtime == "true")
+                        else if (strDataType.Contains("datetime") && !System.DBNull.Value.Equals(dr[i]) && isoDateFormat == "true")
                         {
                             DateTime dtDateTime = DateTime.Parse(dr[i].ToString()).ToUniversalTime();
                             string strISOformat = dtDateTime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss") + "Z";
