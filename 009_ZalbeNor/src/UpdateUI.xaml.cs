@@ -107,10 +107,10 @@ namespace ZalbeNor
             }
             Shell32.Shell shellClass = new Shell32.ShellClass();
             Shell32.Folder srcFolder = shellClass.NameSpace(fileName);
-            Shell32.Folder destFlider = shellClass.NameSpace(dirInfo.FullName);
+            Shell32.Folder destFolder = shellClass.NameSpace(dirInfo.FullName);
             foreach (Shell32.FolderItem item in srcFolder.Items())
             {
-                destFlider.CopyHere(item, 0);
+                destFolder.CopyHere(item, 0);
             }
 
             int fileNum = 0;
@@ -438,9 +438,9 @@ namespace ZalbeNor
         private string BatchCheck(string updatePath)
         {
             string[] batchFiles = Directory.GetFiles(updatePath, @"*.bat", SearchOption.AllDirectories);
-            foreach (string onBatchFile in batchFiles) 
+            foreach (string batchFile in batchFiles) 
             {
-                Trace.WriteLine(onBatchFile);
+                Trace.WriteLine(batchFile);
             }
 
             if (batchFiles == null)
