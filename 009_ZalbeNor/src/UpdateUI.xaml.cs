@@ -293,7 +293,7 @@ namespace ZalbeNor
         private bool UpdateProcess(UpdateProgress updateItem,out string text)
         {
             bool ok = false;
-            string appAppDir = string.Empty;
+            string batchFile = string.Empty;
             
             switch (updateItem)
             {
@@ -307,13 +307,13 @@ namespace ZalbeNor
                     ok = UnzipPackage(strZipFile, strExpandPath);
                     break;
                 case UpdateProgress.Copy:
-                    appAppDir = BatchCheck(strExpandPath);
-                    ok = appAppDir != null ? true : CopyDir(strAppName, strExpandPath, strCurPath);
+                    batchFile = BatchCheck(strExpandPath);
+                    ok = batchFile != null ? true : CopyDir(strAppName, strExpandPath, strCurPath);
                     break;
                 case UpdateProgress.Launching:
-                    appAppDir = BatchCheck(strExpandPath);
+                    batchFile = BatchCheck(strExpandPath);
                     Trace.WriteLine("Before Batch");
-                    ok = appAppDir != null ? BatchWork(appAppDir, strExpandPath, strCurPath) : true;
+                    ok = batchFile != null ? BatchWork(batchFile, strExpandPath, strCurPath) : true;
                     Trace.WriteLine("After Batch");
                     if (ok)
                     {
@@ -461,7 +461,7 @@ namespace ZalbeNor
             
         }
 
-        private bool BatchWork(string appName, string updatePath, string curPath)
+        private bool BatchWork(string batchFile, string updatePath, string curPath)
         {
             Trace.WriteLine("*****************************************");
             Trace.WriteLine(
@@ -477,9 +477,9 @@ namespace ZalbeNor
                   "\"{0}\",\"{1}\",\"{2}\"",
                   System.Reflection.MethodBase.GetCurrentMethod().Name,
                   System.DateTime.Now,
-                  appName));
+                  batchFile));
             Process procAppBatch = new Process();
-            procAppBatch.StartInfo.FileName = appName;
+            procAppBatch.StartInfo.FileName = batchFile;
 
             string programFile1 = 
                 Path.Combine(Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles)), @"Program Files (x86)\Obrotro\Scout");
@@ -523,7 +523,7 @@ namespace ZalbeNor
                    "\"{0}\",\"{1}\",\"{2}\"",
                    System.Reflection.MethodBase.GetCurrentMethod().Name,
                    System.DateTime.Now,
-                   appName + " launching"));
+                   batchFile + " launching"));
                 return true;
             }
             catch (InvalidOperationException e)
