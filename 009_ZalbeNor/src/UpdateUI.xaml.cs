@@ -341,12 +341,12 @@ namespace ZalbeNor
             return ok;
         }
                
-        private bool CheckLaunchingStatus(ListView clb)
+        private bool CheckLaunchingStatus(ListView progressList)
         {
             bool ok = false;
             int cycle = 0;
             App.UpdateLogger(System.Reflection.MethodBase.GetCurrentMethod().Name, "Enter");
-            int curItem = clb.Items.Count - 1;
+            int curItem = progressList.Items.Count - 1;
             string upstat = ".";
 
             while (!ok && cycle++ < 120)
@@ -357,7 +357,7 @@ namespace ZalbeNor
                 new Action(
                 delegate()
                 {
-                    CheckBox c = (CheckBox)clb.Items[curItem];
+                    CheckBox c = (CheckBox)progressList.Items[curItem];
                     c.IsChecked = false;
                     c.Content = UpdateProgress.Launching.ToLocalizedString() + upstat;
                 }));                              
@@ -375,7 +375,7 @@ namespace ZalbeNor
                 new Action(
                 delegate()
                 {
-                    CheckBox c = (CheckBox)clb.Items[curItem];
+                    CheckBox c = (CheckBox)progressList.Items[curItem];
                     c.IsChecked = true;
                 }));              
             }
@@ -385,7 +385,7 @@ namespace ZalbeNor
             return ok;
         }
 
-        private bool CopyDir(string appName, string paths, string pathd)
+        private bool CopyDir(string appName, string sourcePath, string destinationPath)
         {
             System.Diagnostics.Trace.WriteLine(
                     string.Format(
@@ -394,14 +394,14 @@ namespace ZalbeNor
                     System.Reflection.MethodBase.GetCurrentMethod().Name,
                     System.DateTime.Now,
                     "Enter"));
-            DirectoryInfo dirs = new DirectoryInfo(paths);
-            DirectoryInfo dird = new DirectoryInfo(pathd);
+            DirectoryInfo sourceDir = new DirectoryInfo(sourcePath);
+            DirectoryInfo destinationDir = new DirectoryInfo(destinationPath);
             bool ok = false;
             if (IsAppGone(appName))
             {
                 try
                 {
-                    CopyDirectory(dirs, dird);
+                    CopyDirectory(sourceDir, destinationDir);
                     System.Diagnostics.Trace.WriteLine(string.Format(
                     CultureInfo.InvariantCulture,
                     "\"{0}\",\"{1}\",\"{2}\"",
@@ -539,7 +539,7 @@ namespace ZalbeNor
             }
         }
         
-        private bool DownloadPackage(string pathURL, string pathd, out string strFileName)
+        private bool DownloadPackage(string pathURL, string downloadPath, out string strFileName)
         {
             Trace.WriteLine(
                         string.Format(
@@ -568,9 +568,9 @@ namespace ZalbeNor
 
             try
             {
-                if (!Directory.Exists(pathd))
+                if (!Directory.Exists(downloadPath))
                 {
-                    Directory.CreateDirectory(pathd);
+                    Directory.CreateDirectory(downloadPath);
                 }
             }
             catch (IOException e)
@@ -588,7 +588,7 @@ namespace ZalbeNor
             string[] fileList = pathURL.Split('/');
             try
             {       
-                strFileName = pathd + "\\" + fileList[fileList.Length - 1];
+                strFileName = downloadPath + "\\" + fileList[fileList.Length - 1];
                 httpDownload.DownloadFile(strURL, strFileName);
                 Trace.WriteLine(
                        string.Format(
@@ -613,7 +613,7 @@ namespace ZalbeNor
             }
         }
 
-        private bool BackupCurrent(string pathbb, string pathe)
+        private bool BackupCurrent(string backupPath, string currentPath)
         {
             Trace.WriteLine(
                    string.Format(
@@ -622,19 +622,19 @@ namespace ZalbeNor
                    System.Reflection.MethodBase.GetCurrentMethod().Name,
                    System.DateTime.Now,
                    "Enter"));
-            string tmpBackup = pathbb;
+            string tmpBackup = backupPath;
             int backupPostfix = 0;
 
             while (Directory.Exists(tmpBackup))
             {
-                tmpBackup = pathbb + backupPostfix.ToString(CultureInfo.InvariantCulture);
+                tmpBackup = backupPath + backupPostfix.ToString(CultureInfo.InvariantCulture);
                 backupPostfix++;
             }
             strLastBackupPath = tmpBackup;
             try
             {
                 Directory.CreateDirectory(tmpBackup);
-                DirectoryInfo destinationPath = new DirectoryInfo(pathe);
+                DirectoryInfo destinationPath = new DirectoryInfo(currentPath);
                 FileInfo[] currentFiles = destinationPath.GetFiles();
                 DirectoryInfo currentDestinationPath = new DirectoryInfo(tmpBackup);
                 foreach (FileInfo file in currentFiles)
