@@ -70,7 +70,7 @@ class DBChecker
                 }
                 // The whole script goes over as one command. SqlCommand's default CommandTimeout
                 // of 30 seconds covers all of it, and a timeout ends in the catch.
-                SqlCommand comm1 = new SqlCommand(runScript, conn);
+                SqlCommand checkCommand = new SqlCommand(runScript, conn);
                 conn.Open();
                 // The handler is subscribed after Open but before the command executes. All PRINT
                 // output arrives while ExecuteNonQuery runs, so it must be attached before that
@@ -85,7 +85,7 @@ class DBChecker
                 // The rows-affected result is ignored, because the report comes back only as
                 // messages. An error raised by the script surfaces as a SqlException from this
                 // call.
-                comm1.ExecuteNonQuery();
+                checkCommand.ExecuteNonQuery();
                 trace.TraceEvent(TraceEventType.Information, 0, "Exit RunDBCheckerScript");
                 conn.Close();
                 // dbname was parsed before the try, and the caller receives it only on this path.
@@ -139,24 +139,23 @@ class DBChecker
 
         /// <summary>
         /// Returns the collation name of the database the connection opens in, which db_name()
-        /// resolves from the connection's catalog. The local named schemaVersion holds that
-        /// collation. Null means the try failed.
+        /// resolves from the connection's catalog. Null means the try failed.
         /// </summary>
         public string GetDBCollation(string strConnection)
         {
             // DATABASEPROPERTYEX returns sql_variant, and ExecuteScalar reads the first column by
             // position, so the SQLCollation alias is not needed to fetch it. A NULL property value
             // arrives as DBNull and becomes an empty string.
-            string sqlGetSchema = "SELECT DATABASEPROPERTYEX(db_name(), 'Collation') SQLCollation";
+            string sqlGetCollation = "SELECT DATABASEPROPERTYEX(db_name(), 'Collation') SQLCollation";
 
             SqlConnection conn = new SqlConnection(strConnection);
-            String schemaVersion = null;
+            String collation = null;
             try
             {
                 conn.Open();
-                SqlCommand getSchemaVersion = new SqlCommand(sqlGetSchema, conn);
-                schemaVersion = Convert.ToString(getSchemaVersion.ExecuteScalar());
-                getSchemaVersion.Dispose();
+                SqlCommand getCollation = new SqlCommand(sqlGetCollation, conn);
+                collation = Convert.ToString(getCollation.ExecuteScalar());
+                getCollation.Dispose();
                 conn.Close();
             }
             catch (Exception ex)
@@ -167,15 +166,14 @@ class DBChecker
                 System.Console.WriteLine("GetSchemaVersion - >{0} in {1}", ex.Message, ex.TargetSite);
                 conn.Close();
             };
-            return schemaVersion;
+            return collation;
         }
         /// <summary>
         /// Has the SqlInfoMessageEventHandler signature. It writes the message to the console only,
         /// without the trace copy the inline handler makes.
         /// </summary>
-        private void myRoutine(object sender, SqlInfoMessageEventArgs e)
+        private void WriteInfoMessage(object sender, SqlInfoMessageEventArgs e)
         {
-            string stroutput = e.Message;
             System.Console.WriteLine(e.Message);
         }
 
