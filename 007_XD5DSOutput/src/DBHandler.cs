@@ -43,8 +43,8 @@ namespace XD5DSOutput
                 SqlCommand myCommand = new SqlCommand(strSQL, myConnection);
                 string strColumns = "";
                 string strRow = "";
-                string val;
-                string strPacket = "";
+                string dataType;
+                string strHex = "";
                 string DateFormat = null;
                 DateFormat = System.Configuration.ConfigurationManager.AppSettings["EnableISODateFormat"];
                 myConnection.Open();
@@ -68,24 +68,24 @@ namespace XD5DSOutput
                     strRow = "";
                     for (i = 0; i < myReader.FieldCount - 1; i++)
                     {
-                        val = myReader.GetDataTypeName(i);
+                        dataType = myReader.GetDataTypeName(i);
                         // A non-null binary value is written as 0x followed by uppercase hex with
                         // no dashes, e.g. bytes 0A 1B become 0x0A1B. The comma is added before the
                         // dashes are stripped.
-                        if (val.Contains("binary") && !DBNull.Value.Equals(myReader[i]))
+                        if (dataType.Contains("binary") && !DBNull.Value.Equals(myReader[i]))
                         {
-                            strPacket = BitConverter.ToString((byte[])myReader[i]) + ",";
-                            strRow = strRow + "0x" + strPacket.Replace("-", "");
+                            strHex = BitConverter.ToString((byte[])myReader[i]) + ",";
+                            strRow = strRow + "0x" + strHex.Replace("-", "");
                         }
-                        else if (val.Contains("datetime") && !DBNull.Value.Equals(myReader[i]) && DateFormat == "true")
+                        else if (dataType.Contains("datetime") && !DBNull.Value.Equals(myReader[i]) && DateFormat == "true")
                         {
                             // The value round-trips through ToString and Parse, so it depends on
                             // the current culture reading back what it wrote. The Z suffix is
                             // appended without converting the time to UTC, and fractional seconds
                             // are dropped.
-                            DateTime begintime = DateTime.Parse(myReader[i].ToString());
-                            String str2 = begintime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss") + "Z";
-                            strRow = strRow + str2 + ",";
+                            DateTime dateTime = DateTime.Parse(myReader[i].ToString());
+                            String isoDate = dateTime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss") + "Z";
+                            strRow = strRow + isoDate + ",";
                         }
                         else if (!DBNull.Value.Equals(myReader[i]))
                             strRow = strRow + CsvValue(myReader[i].ToString()) + ",";
@@ -97,17 +97,17 @@ namespace XD5DSOutput
                     // previous column.
                     if (!DBNull.Value.Equals(myReader[i]))
                     {
-                        val = myReader.GetDataTypeName(i);
-                        if (val.Contains("binary"))
+                        dataType = myReader.GetDataTypeName(i);
+                        if (dataType.Contains("binary"))
                         {
-                            strPacket = BitConverter.ToString((byte[])myReader[i]);
-                            strRow = strRow + "0x" + strPacket.Replace("-", "");
+                            strHex = BitConverter.ToString((byte[])myReader[i]);
+                            strRow = strRow + "0x" + strHex.Replace("-", "");
                         }
-                        else if (val.Contains("datetime") && !DBNull.Value.Equals(myReader[i]) && DateFormat == "true")
+                        else if (dataType.Contains("datetime") && !DBNull.Value.Equals(myReader[i]) && DateFormat == "true")
                         {
-                            DateTime begintime = DateTime.Parse(myReader[i].ToString());
-                             String str2 = begintime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss") + "Z";
-                            strRow =strRow + str2;
+                            DateTime dateTime = DateTime.Parse(myReader[i].ToString());
+                             String isoDate = dateTime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss") + "Z";
+                            strRow =strRow + isoDate;
                         }
                         else
                         {
@@ -214,7 +214,6 @@ namespace XD5DSOutput
             SqlDataReader myreader = null;
             SqlConnection myConnection = new SqlConnection(strConnection);
             SqlCommand myCommand = new SqlCommand(strSQL, myConnection);
-            List<string> Datalist =  new List<string>();
             trace.TraceEvent(TraceEventType.Information, 0, "GetDBTables");
             try
             {
