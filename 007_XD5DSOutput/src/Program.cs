@@ -298,17 +298,17 @@ namespace XD5DSOutput
                 string strRealSQL = null;
                 string strFilename = null;
 
-                foreach (string tables in strDBTables)
+                foreach (string table in strDBTables)
                 {
                     // Brackets are removed so each table exports to a file named "sql" plus its
                     // schema-qualified name.
-                    strFilename = tables.Replace("[", "");
+                    strFilename = table.Replace("[", "");
                     strFilename = strFilename.Replace("]", "");
-                    DBHandler dben = new DBHandler("sql" + strFilename);
+                    DBHandler dbtable = new DBHandler("sql" + strFilename);
 
-                    strRealSQL = strSql.Replace("?", tables);
+                    strRealSQL = strSql.Replace("?", table);
 
-                    dben.QueryDB(strRealSQL, connectionString, 1);
+                    dbtable.QueryDB(strRealSQL, connectionString, 1);
                 }
 
 
@@ -336,11 +336,10 @@ namespace XD5DSOutput
                             strValue = ConfigurationManager.AppSettings["excaliburCatalogsInfoTaaS"];
                         }
 
-                        DBHandler db2 = new DBHandler(strKey);
+                        DBHandler dbquery = new DBHandler(strKey);
                         trace.TraceInformation(strKey);
 
-                        string strsql = strValue;
-                        db2.QueryDB(strsql, connectionString, 1);
+                        dbquery.QueryDB(strValue, connectionString, 1);
 
 
                     }
@@ -405,12 +404,12 @@ namespace XD5DSOutput
                     string strsqldbconn = "select * from master.dbo.sysprocesses";
                     dbconn.QueryDB(strsqldbconn, connectionString, 1);
 
-                    DBHandler dbelog = new DBHandler("sqlSQLPerfCounters");
+                    DBHandler dbperfcounters = new DBHandler("sqlSQLPerfCounters");
 
                     string strsqldperfcounters = "SELECT * FROM sys.dm_os_performance_counters";
-                    dbelog.QueryDB(strsqldperfcounters, connectionString, 1);
+                    dbperfcounters.QueryDB(strsqldperfcounters, connectionString, 1);
 
-                    string strsqltcounters = @"SELECT  D.[name] AS [db_name], D.[recovery_model_desc],[last_log_backup_date] 
+                    string strsqltranslog = @"SELECT  D.[name] AS [db_name], D.[recovery_model_desc],[last_log_backup_date] 
                                                     FROM 
                                                     sys.databases D LEFT JOIN  
                                                     ( 
@@ -421,9 +420,9 @@ namespace XD5DSOutput
                                                        GROUP BY BS.[database_name]  
                                                        ) BS1  
                                                     ON D.[name] = BS1.[database_name] where d.[name]='sqldatabase_name'";
-                    strsqltcounters = strsqltcounters.Replace("sqldatabase_name", dbname.Replace("'", "''"));
+                    strsqltranslog = strsqltranslog.Replace("sqldatabase_name", dbname.Replace("'", "''"));
                     DBHandler dbtranslog = new DBHandler("sqlSQLTransactionLogInfo");
-                    dbtranslog.QueryDB(strsqltcounters, connectionString, 1);
+                    dbtranslog.QueryDB(strsqltranslog, connectionString, 1);
 
                     string strsqlprodedition = "SELECT SERVERPROPERTY('productversion') as productversion, SERVERPROPERTY ('productlevel') as productlevel, SERVERPROPERTY ('edition') as edition";
 
@@ -625,9 +624,9 @@ namespace XD5DSOutput
 
             string strFilename = null;
 
-            foreach (string tables in strDBTables)
+            foreach (string table in strDBTables)
             {
-                strFilename = tables.Replace("[", "");
+                strFilename = table.Replace("[", "");
                 strFilename = "sql" + strFilename.Replace("]", "") + ".csv";
                 zip.AddFileToZip(System.Environment.MachineName + "_XDDBDiag_Output.zip", strFilename);
                 System.IO.File.Delete(strFilename);
@@ -670,14 +669,10 @@ namespace XD5DSOutput
         static string AppVersion()
         {
 
-            string strVersion = string.Empty;
-            VersionUpdate updatelatest = new VersionUpdate();
             int intMajor = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Major;
             int intMinor = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Minor;
 
-            strVersion = (intMajor + (0.1 * intMinor)).ToString();
-
-            return strVersion;
+            return (intMajor + (0.1 * intMinor)).ToString();
 
         }
 
