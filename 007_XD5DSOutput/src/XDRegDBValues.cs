@@ -69,10 +69,10 @@ namespace XD5DSOutput
 
 
 
-            string[] s_svc = services.ToArray();
+            string[] serviceNames = services.ToArray();
             int count = 0;
-            svc_subkeys = new string[s_svc.Length];
-            s_svc.CopyTo(svc_subkeys, 0);
+            svc_subkeys = new string[serviceNames.Length];
+            serviceNames.CopyTo(svc_subkeys, 0);
 
             foreach (string subkeyentry in svc_subkeys)
             {
@@ -93,10 +93,10 @@ namespace XD5DSOutput
 
         }
 
-        private string resultstotext(bool flag)
+        private string resultstotext(bool passed)
         {
 
-            if (flag)
+            if (passed)
                 return "Passed";
             else
                 return "Failed";
@@ -113,10 +113,10 @@ namespace XD5DSOutput
             {
 
                 int count = 0;
-                string str = string.Empty;
-                string data = "\r\n\n";
+                string csv = string.Empty;
+                string lineBreak = "\r\n\n";
 
-                Console.WriteLine("Controller Database Connection settings" + data);
+                Console.WriteLine("Controller Database Connection settings" + lineBreak);
 
 
                 DBHandler db = new DBHandler();
@@ -124,13 +124,13 @@ namespace XD5DSOutput
                 string strDB = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Obrotro\DesktopServer\DataStore\Connections\Controller", "ConnectionString", null);
 
                 bool result = db.TestConnection(strDB, null);
-                str = "Service,DSN,Status";
+                csv = "Service,DSN,Status";
 
 
 
                 // The CSV columns are Service, DSN and Status; a missing controller value is
                 // written as NOTFOUND.
-                str = str + data + "Controller," + (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Obrotro\DesktopServer\DataStore\Connections\Controller", "ConnectionString", "NOTFOUND") + "," + resultstotext(result);
+                csv = csv + lineBreak + "Controller," + (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Obrotro\DesktopServer\DataStore\Connections\Controller", "ConnectionString", "NOTFOUND") + "," + resultstotext(result);
 
 
 
@@ -152,13 +152,13 @@ namespace XD5DSOutput
 
                     Console.WriteLine(servicename + "," + (string)Registry.GetValue(item, "ConnectionString", "na") + " - " + resultstotext(result));
 
-                    str = str + data + servicename + "," + (string)Registry.GetValue(item, "ConnectionString", "na") + "," + resultstotext(result);
+                    csv = csv + lineBreak + servicename + "," + (string)Registry.GetValue(item, "ConnectionString", "na") + "," + resultstotext(result);
                     }
                     else
                     {
                        Console.WriteLine(servicename + ",No DSN Found - DB Test Not Performed ");
                         
-                        str = str + data + servicename + ",,No DSN Found - DB Test Not Performed ";
+                        csv = csv + lineBreak + servicename + ",,No DSN Found - DB Test Not Performed ";
                     }
                     
                     count++;
@@ -170,12 +170,12 @@ namespace XD5DSOutput
                 // The file is opened only after all tests finish, so a failure earlier leaves no
                 // partial CSV.
                 CreateOutputFile("ControllerDbConnection");
-                Datalog.WriteLine(str);
+                Datalog.WriteLine(csv);
 
                 Datalog.Flush();
                 Datalog.Close();
-                Console.WriteLine(data);
-                return str;
+                Console.WriteLine(lineBreak);
+                return csv;
 
             }
             catch (Exception ex)
