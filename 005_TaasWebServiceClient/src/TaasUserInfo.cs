@@ -115,15 +115,15 @@ namespace TaasWebServiceClient
         /// <param name="res"></param>
         public void GetKey(out string res)
         {
-            HttpWebRequest data = proxyStrategy.CreateHttpWebRequestWithProperProxy(new Uri(TaasSiteAddress + @"upload/key/get/"));
-            data.CookieContainer = authCookies;
-            data.ContentType = @"application/x-www-form-urlencoded";
+            HttpWebRequest request = proxyStrategy.CreateHttpWebRequestWithProperProxy(new Uri(TaasSiteAddress + @"upload/key/get/"));
+            request.CookieContainer = authCookies;
+            request.ContentType = @"application/x-www-form-urlencoded";
             // The body is always the single form field "req=datalist".
             string requestString = "req=" + HttpUtility.UrlEncode("datalist");
             byte[] requestBuffer = Encoding.UTF8.GetBytes(requestString);
             // Any status other than 200 throws, and the response text in res is not returned to
             // the caller.
-            if (200 != IOHelper.SendWebRequest(data, requestBuffer, requestBuffer.Length, out res))
+            if (200 != IOHelper.SendWebRequest(request, requestBuffer, requestBuffer.Length, out res))
             {
                 throw new UploadException("GetWorkspaceUsage exception!");
             }
@@ -140,13 +140,13 @@ namespace TaasWebServiceClient
         {
             // The workspace path is appended after the site address, which must end with "/" to
             // form a valid URL.
-            HttpWebRequest data = proxyStrategy.CreateHttpWebRequestWithProperProxy(new Uri(TaasSiteAddress + @"AutoSupport/workspace/customer/"));
-            data.CookieContainer = authCookies;
-            data.ContentType = @"application/x-www-form-urlencoded";
+            HttpWebRequest request = proxyStrategy.CreateHttpWebRequestWithProperProxy(new Uri(TaasSiteAddress + @"AutoSupport/workspace/customer/"));
+            request.CookieContainer = authCookies;
+            request.ContentType = @"application/x-www-form-urlencoded";
             string requestString = "req=" + HttpUtility.UrlEncode("datalist");
             byte[] requestBuffer = Encoding.UTF8.GetBytes(requestString);
             
-            if (200 != IOHelper.SendWebRequest(data, requestBuffer, requestBuffer.Length, out res))
+            if (200 != IOHelper.SendWebRequest(request, requestBuffer, requestBuffer.Length, out res))
             {
                 throw new UploadException("GetWorkspaceUsage exception!");
             }
@@ -162,13 +162,13 @@ namespace TaasWebServiceClient
         {
             string authUrl = TaasSiteAddress + @"login/";
 
-            HttpWebRequest data = proxyStrategy.CreateHttpWebRequestWithProperProxy(new Uri(authUrl));
+            HttpWebRequest request = proxyStrategy.CreateHttpWebRequestWithProperProxy(new Uri(authUrl));
             // A fresh container replaces any earlier cookies, so the login response alone fills
             // the session cookies.
             authCookies = new CookieContainer();
-            data.CookieContainer = authCookies;
+            request.CookieContainer = authCookies;
             
-            data.ContentType = @"application/x-www-form-urlencoded";         
+            request.ContentType = @"application/x-www-form-urlencoded";         
             // Both values are URL-encoded so that characters such as "&" or "=" in a password do
             // not split the form fields.
             string requestString = "usr=" + HttpUtility.UrlEncode(usr)
@@ -176,7 +176,7 @@ namespace TaasWebServiceClient
             byte[] requestBuffer = Encoding.UTF8.GetBytes(requestString);
             string res; 
             //Only return 200, we consider the athenticate successful, 
-            if (200 != IOHelper.SendWebRequest(data, requestBuffer, requestBuffer.Length, out res)
+            if (200 != IOHelper.SendWebRequest(request, requestBuffer, requestBuffer.Length, out res)
                 || res != "{ \"result\": \"Ok\" }") //200 OK
             {
                 // The server's reply becomes the exception message.
@@ -188,12 +188,12 @@ namespace TaasWebServiceClient
         {
             try
             {
-                HttpWebRequest data = proxyStrategy.CreateHttpWebRequestWithProperProxy(new Uri(url));
+                HttpWebRequest request = proxyStrategy.CreateHttpWebRequestWithProperProxy(new Uri(url));
 
-                data.CookieContainer = authCookies;
+                request.CookieContainer = authCookies;
 
                 // GET-style call with no body, so the buffer is null and the length is 0.
-                int status = IOHelper.SendWebRequest(data, null, 0, out res);
+                int status = IOHelper.SendWebRequest(request, null, 0, out res);
                 return status;
             }
             catch (HttpException e)
