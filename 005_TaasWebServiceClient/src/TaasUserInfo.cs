@@ -130,10 +130,10 @@ namespace TaasWebServiceClient
         }
 
         [SuppressMessage("Microsoft.Security", "CA3054:UriMustNotBeAString", Justification = "This code can only run under Full Trust")]
-        public int CreateKey(string format, out string msg)
+        public int CreateKey(string name, out string msg)
         {
             return SendWebRequest(TaasSiteAddress 
-                + @"upload/key/new/?name=" + HttpUtility.UrlEncode(format), out msg);
+                + @"upload/key/new/?name=" + HttpUtility.UrlEncode(name), out msg);
         }
 
         public void GetWorkspaceUsage(out string res) 
@@ -193,8 +193,7 @@ namespace TaasWebServiceClient
                 request.CookieContainer = authCookies;
 
                 // GET-style call with no body, so the buffer is null and the length is 0.
-                int status = IOHelper.SendWebRequest(request, null, 0, out res);
-                return status;
+                return IOHelper.SendWebRequest(request, null, 0, out res);
             }
             catch (HttpException e)
             {
