@@ -544,13 +544,13 @@ namespace TaasWebServiceClient
                 string manifest = string.Format(template, "taas", this.fileSize, HttpUtility.HtmlEncode(Path.GetFileName(this.fileName)), this.cid, this.src, this.timeZone, this.desc);
                 byte[] data = Encoding.UTF8.GetBytes(manifest);
 
-                string postData = this.SendData(sendUrl, data, data.Length);
+                string reply = this.SendData(sendUrl, data, data.Length);
 
                 XmlDocument doc = new XmlDocument();
                 // With no resolver, external entities and DTDs in the server reply are not
                 // fetched.
                 doc.XmlResolver = null;
-                doc.LoadXml(postData);
+                doc.LoadXml(reply);
                 // The reply must have a uuid child under the root. Its text becomes tid, which
                 // addresses every later chunk and final request.
                 XmlNode elUuid = doc.DocumentElement.SelectSingleNode("uuid");
@@ -600,8 +600,8 @@ namespace TaasWebServiceClient
 
             try
             {
-                string postData = this.SendData(sendUrl, null, 0);
-                if (postData != "Ok")
+                string reply = this.SendData(sendUrl, null, 0);
+                if (reply != "Ok")
                 {
                     throw new UploadException("Server response: unexpected");
                 }
@@ -738,7 +738,7 @@ namespace TaasWebServiceClient
             // in a pooled buffer from earlier use.
             this.shaChunk.Initialize();
             this.shaChunk.ComputeHash(chunk, 0, bytesToRead);
-            string v = ConvertBytesToHex(this.shaChunk.Hash);
+            string hash = ConvertBytesToHex(this.shaChunk.Hash);
 
             lock (this)
             {
@@ -750,7 +750,7 @@ namespace TaasWebServiceClient
             (new Thread(delegate()
             {
                 DateTime t0 = DateTime.UtcNow;
-                bool ds = this.SendChunk(idx, chunk, bytesToRead, v);
+                bool sent = this.SendChunk(idx, chunk, bytesToRead, hash);
                 // The buffer goes back to the pool before runningThread drops, so waiting on
                 // runningThread also waits for buffer release.
                 this.chunkDataManager.Free(chunk);
@@ -772,7 +772,7 @@ namespace TaasWebServiceClient
                 {
                     // A failed chunk goes into the first free errorChunk slot. SendChunk picks
                     // queued chunks before new ones.
-                    if (!ds)
+                    if (!sent)
                     {
                         for (int i = 0; i < TaasUploadClient.MAXTHREADS; i++)
                         {
@@ -793,7 +793,7 @@ namespace TaasWebServiceClient
             return true;
         }
 
-        private bool SendChunk(int idx, byte[] chunk, int len, string v)
+        private bool SendChunk(int idx, byte[] chunk, int len, string hash)
         {
             IOHelper.Log("Sending Chunk (" + this.GetParamForLog() + ") : " + this.fileName + " idx=" + idx);
             string sendUrl = string.Format(this.url + "api/uploads/{0}/?method=PUT" + ((this.authKey == null || "".Equals(this.authKey)) ? string.Empty : "&key=" + this.authKey), this.tid);
@@ -801,13 +801,13 @@ namespace TaasWebServiceClient
             string template = "<?xml version=\"1.0\" encoding=\"utf-8\"?><UploadRequest><UploadChunk index=\"{0}\"><ChunkSize>{1}</ChunkSize><data encoding=\"base64\">{2}</data><verification type=\"{3}\">{4}</verification></UploadChunk></UploadRequest>";
             // ChunkSize is always CHUNKSIZE, even for a shorter last chunk. The real length comes
             // from the base64 data, which covers only len bytes.
-            string request = string.Format(template, idx, CHUNKSIZE, Convert.ToBase64String(chunk, 0, len), "sha256", v);
+            string request = string.Format(template, idx, CHUNKSIZE, Convert.ToBase64String(chunk, 0, len), "sha256", hash);
             byte[] data = Encoding.UTF8.GetBytes(request);
 
             try
             {
-                string postData = this.SendData(sendUrl, data, data.Length);
-                if (postData != "Ok")
+                string reply = this.SendData(sendUrl, data, data.Length);
+                if (reply != "Ok")
                 {
                     throw new UploadException("Server response: unexpected");
                 }
@@ -861,15 +861,15 @@ namespace TaasWebServiceClient
 
             try
             {
-                string postData = this.SendData(sendUrl, data, data.Length);
+                string reply = this.SendData(sendUrl, data, data.Length);
                 // A null reply comes from 202. Returning true keeps status RUNNING, so Run sends
                 // the final request again after this 500 ms pause.
-                if (postData == null)
+                if (reply == null)
                 {
                     Thread.Sleep(500);
                     return true; //wait for retry
                 }
-                if (postData != "Ok")
+                if (reply != "Ok")
                 {
                     throw new UploadException("Server response: unexpected");
                 }
