@@ -986,14 +986,16 @@ namespace TaasWebServiceClient
         /// </summary>
         private class ChunkDataManager
         {
+            private const int POOLSIZE = 20;
+
             private byte[][] data;
             private int usage;
 
             public ChunkDataManager()
             {
-                // The pool has STATUSFINISH slots, which is 20 buffers, each tracked by one bit of
+                // The pool has POOLSIZE slots, which is 20 buffers, each tracked by one bit of
                 // usage. Bits 0 to 19 fit in an int.
-                data = new byte[TaasUploadClient.STATUSFINISH][];
+                data = new byte[POOLSIZE][];
                 this.Reset();
             }
 
@@ -1001,7 +1003,7 @@ namespace TaasWebServiceClient
             {
                 lock (data)
                 {
-                    for (int i = 0; i < TaasUploadClient.STATUSFINISH; i++)
+                    for (int i = 0; i < POOLSIZE; i++)
                     {
                         // A clear bit marks a free slot. Its buffer is created the first time the
                         // slot is used and is reused afterwards.
@@ -1026,7 +1028,7 @@ namespace TaasWebServiceClient
             {
                 lock (data)
                 {
-                    for (int i = 0; i < TaasUploadClient.STATUSFINISH; i++)
+                    for (int i = 0; i < POOLSIZE; i++)
                     {
                         // Buffers are matched by reference. An unknown buffer, or one already
                         // free, is only logged.
@@ -1054,7 +1056,7 @@ namespace TaasWebServiceClient
                 lock (data)
                 {
                     usage = 0;
-                    for (int i = 0; i < TaasUploadClient.STATUSFINISH; i++)
+                    for (int i = 0; i < POOLSIZE; i++)
                     {
                         this.data[i] = null;
                     }
