@@ -189,8 +189,7 @@ namespace TaasWebServiceClient
                     if (this.executed)
                     {
                         this.executed = false;
-                        Thread theThread = (new Thread(new ThreadStart(this.Run)));
-                        theThread.Start();
+                        (new Thread(new ThreadStart(this.Run))).Start();
                     }
                 }
             }
@@ -230,8 +229,7 @@ namespace TaasWebServiceClient
                     if (this.executed && !this.running)
                     {
                         this.executed = false;
-                        Thread theThread = (new Thread(new ThreadStart(this.Run)));
-                        theThread.Start();
+                        (new Thread(new ThreadStart(this.Run))).Start();
                     }
                 }
             }
