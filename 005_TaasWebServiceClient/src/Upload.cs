@@ -893,7 +893,7 @@ namespace TaasWebServiceClient
 
         private string SendData(string url, byte[] data, int len)
         {
-            string tmpData = string.Empty;
+            string message = string.Empty;
             int retry = 0;
             // An attempt starts only while status is RUNNING, so Pause or Stop ends retrying after
             // the current attempt; only the kill request (len 0) is sent after Stop. Leaving the
@@ -914,12 +914,12 @@ namespace TaasWebServiceClient
                     req.ContentType = "text/xml";
                     req.CookieContainer = this.authCookies;
 
-                    int statusCode = (len == 0 ? IOHelper.SendWebRequest(req, datadummy, 1, out tmpData) : IOHelper.SendWebRequest(req, data, len, out tmpData));
+                    int statusCode = (len == 0 ? IOHelper.SendWebRequest(req, datadummy, 1, out message) : IOHelper.SendWebRequest(req, data, len, out message));
                     // 200 returns the body. 202 returns null, which SendFinal reads as not ready
                     // yet.
                     if (statusCode == 200)
                     {
-                        return tmpData;
+                        return message;
                     }
                     else if (statusCode == 202)
                     {
@@ -932,16 +932,16 @@ namespace TaasWebServiceClient
                         {
                             // Code 289 falls through to the pause and another attempt. 299 and
                             // every other code end the loop at once.
-                            tmpData = "Server response: " + tmpData;
+                            message = "Server response: " + message;
                         }
                         else if (statusCode == 299)
                         {
-                            tmpData = "Server response: " + tmpData;
+                            message = "Server response: " + message;
                             break;
                         }
                         else
                         {
-                            tmpData = "Server response: error=" + statusCode;
+                            message = "Server response: error=" + statusCode;
                             break;
                         }
                     }
@@ -949,28 +949,28 @@ namespace TaasWebServiceClient
                 catch (ProtocolViolationException ex)
                 {
                     IOHelper.Log(ex);
-                    tmpData = "Uploading exception: " + ex.Message;
+                    message = "Uploading exception: " + ex.Message;
                 }
                 catch (InvalidOperationException ex)
                 {
                     IOHelper.Log(ex);
-                    tmpData = "Uploading exception: " + ex.Message;
+                    message = "Uploading exception: " + ex.Message;
                 }
                 catch (NotSupportedException ex)
                 {
                     IOHelper.Log(ex);
-                    tmpData = "Uploading exception: " + ex.Message;
+                    message = "Uploading exception: " + ex.Message;
                 }
                 catch (UploadException ex)
                 {
                     IOHelper.Log(ex);
-                    tmpData = "Uploading exception: " + ex.Message;
+                    message = "Uploading exception: " + ex.Message;
                 }
                 Thread.Sleep(200);
                 retry++;
             }
 
-            throw new UploadException(tmpData);
+            throw new UploadException(message);
         }
 
         private ChunkDataManager chunkDataManager;
