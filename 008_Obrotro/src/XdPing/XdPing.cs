@@ -150,8 +150,8 @@ using System.Text.RegularExpressions;
          // and the registry reads that depend on them are skipped.
          switch (si.wProcessorArchitecture)
          {
-            case ((ushort)PROCESSOR_ARCHITECTURE_INTEL): return Platform.X86;
-            case ((ushort)PROCESSOR_ARCHITECTURE_AMD64): return Platform.X64;
+            case PROCESSOR_ARCHITECTURE_INTEL: return Platform.X86;
+            case PROCESSOR_ARCHITECTURE_AMD64: return Platform.X64;
          }
          
          return Platform.Unknown;
@@ -544,10 +544,10 @@ using System.Text.RegularExpressions;
             Console.WriteLine();
             Console.WriteLine(nullException);
           }
-          catch (ADSupportException exceptionText)
+          catch (ADSupportException adException)
           {
             Console.WriteLine();
-            Console.WriteLine(exceptionText);
+            Console.WriteLine(adException);
           }
     }
     #endregion
@@ -696,7 +696,7 @@ using System.Text.RegularExpressions;
     public static void QuerySpecifiedHosts(String[] arrHosts)
     {
 
-      String sPort;
+      String sHostLabel;
       String sService;
 
       // On a controller, the given hosts are treated as workstations and the VDA configuration
@@ -707,14 +707,14 @@ using System.Text.RegularExpressions;
        Heading("Workstations (manually specified)");
        Console.WriteLine();
        sService = "http://{0}/Obrotro/VirtualDesktopAgent/IConfiguration";
-       sPort = "  Workstation: {0}";
+       sHostLabel = "  Workstation: {0}";
       }
       else
       {
        Heading("Controllers (manually specified)");
        Console.WriteLine();
        sService = "http://{0}/Obrotro/CdsController/IRegistrar";
-       sPort = "  Controller: {0}";
+       sHostLabel = "  Controller: {0}";
       }
       
       foreach (string sHostOrig in arrHosts)
@@ -737,7 +737,7 @@ using System.Text.RegularExpressions;
                }
 
 
-               Console.WriteLine(sPort, sHost);
+               Console.WriteLine(sHostLabel, sHost);
                ShowDNS(sRealName);
 
                var uri = new Uri(String.Format(sService, sHost));
@@ -1125,10 +1125,10 @@ using System.Text.RegularExpressions;
             // 90 seconds gives 1, and −3 minutes gives 3 after Math.Abs.
             TimeSpan ts = now.Subtract(remoteTime.ToLocalTime());
 
-            int sTime =  Math.Abs((int)ts.TotalMinutes);
+            int iMinutes =  Math.Abs((int)ts.TotalMinutes);
 
-            Console.Write("\r\nDate/Time from {0} : {1} : Time difference (mins): {2}", m_computerDomain, remoteTime.ToLocalTime(),sTime);
-            DisplayDifferenceOutput(sTime);
+            Console.Write("\r\nDate/Time from {0} : {1} : Time difference (mins): {2}", m_computerDomain, remoteTime.ToLocalTime(),iMinutes);
+            DisplayDifferenceOutput(iMinutes);
 
             Console.WriteLine();
 
@@ -1156,13 +1156,13 @@ using System.Text.RegularExpressions;
                   {
                     ts = now.Subtract(remoteTime);
                     // As above, the whole difference in minutes without its sign, so 1h02m gives 62.
-                    sTime = Math.Abs((int)ts.TotalMinutes);
-                    Console.Write("    -  Time Difference = {0} minutes", sTime);
-                    int ret = DisplayDifferenceOutput(sTime);
+                    iMinutes = Math.Abs((int)ts.TotalMinutes);
+                    Console.Write("    -  Time Difference = {0} minutes", iMinutes);
+                    int ret = DisplayDifferenceOutput(iMinutes);
 
                     if (ret != DISPLAY_ERROR_TYPE_NONE)
                       {
-                       AddToSummary(String.Format("    -  Time Difference = {0} minutes", sTime), ret);
+                       AddToSummary(String.Format("    -  Time Difference = {0} minutes", iMinutes), ret);
                      }
 
                    }
@@ -1738,21 +1738,21 @@ using System.Text.RegularExpressions;
     {
         Console.WriteLine();
         // show the GroupPolicy side first
-        String redGuid;
+        String policyGuid;
         if (bisX86)
         {
-            redGuid = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Obrotro\VirtualDesktopAgent", "FarmGUID", null) as string;
+            policyGuid = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Obrotro\VirtualDesktopAgent", "FarmGUID", null) as string;
         }
         else if (bisX64)
         {
-            redGuid = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Policies\Obrotro\VirtualDesktopAgent", "FarmGUID", null) as string;
+            policyGuid = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Policies\Obrotro\VirtualDesktopAgent", "FarmGUID", null) as string;
         }
         else
         {
-            redGuid = null;
+            policyGuid = null;
         }
        
-        Console.WriteLine("  Farm GUID (GPO)   : {0}", redGuid != null ? redGuid : "Not Set");
+        Console.WriteLine("  Farm GUID (GPO)   : {0}", policyGuid != null ? policyGuid : "Not Set");
         string localRegGuid;
         if (bisX86)
         {
@@ -1777,7 +1777,7 @@ using System.Text.RegularExpressions;
         }
 
         // The policy value wins over the local value whenever it is present.
-        string farmGuid = redGuid ?? localRegGuid;
+        string farmGuid = policyGuid ?? localRegGuid;
         if (farmGuid != null && farmGuid.Length > 0)
         {
             Console.Write("  Farm GUID In Use  : {0}", farmGuid);
@@ -2298,10 +2298,10 @@ using System.Text.RegularExpressions;
         Console.Write(" [");
 
         // The previous colour is restored so that only the status word is coloured.
-        ConsoleColor color0 = Console.ForegroundColor;
+        ConsoleColor previousColor = Console.ForegroundColor;
         Console.ForegroundColor = color;
         Console.Write(text);
-        Console.ForegroundColor = color0;
+        Console.ForegroundColor = previousColor;
 
         Console.WriteLine("]");
     }
