@@ -40,19 +40,19 @@ namespace XdPing
             // tag.
             switch (m_iType)
             {
-                case 3: // Nothing should be displayed - Just for the flag "verbose" which will mark an display of the status
+                case NOMESSAGESTATUS: // Nothing should be displayed - Just for the flag "verbose" which will mark an display of the status
                    System.Console.WriteLine();
                     break;
-                case 2: // Highlight Error In Red.
+                case ERRORMESSAGE: // Highlight Error In Red.
                     ShowError();
                     break;
-                case 1: // Highlight Warning in Yellow.
+                case WARNINGMESSAGE: // Highlight Warning in Yellow.
                     ShowWarning();
                     break;
-                case 0: // Default State
+                case INFORMATIONMESSAGE: // Default State
                     ShowOK();
                     break;
-                case 4: // Not Configured
+                case NOTCONFIGURED: // Not Configured
                     ShowConfigured(false);
                     break;
                 default: break;
@@ -65,21 +65,21 @@ namespace XdPing
             string sTypeString = "";
             switch (m_iType)
             {
-                case 3: // Nothing should be displayed - Just for the flag "verbose" which will mark an display of the status
+                case NOMESSAGESTATUS: // Nothing should be displayed - Just for the flag "verbose" which will mark an display of the status
                     // Types 3 and 0 share the [Information] label, so the CSV output cannot tell
                     // them apart.
                     sTypeString = "[Information]";
                     break;
-                case 2: // Highlight Error In Red.
+                case ERRORMESSAGE: // Highlight Error In Red.
                     sTypeString = "[Error]";
                     break;
-                case 1: // Highlight Warning in Yellow.
+                case WARNINGMESSAGE: // Highlight Warning in Yellow.
                     sTypeString = "[Warning]";
                     break;
-                case 0: // Default State
+                case INFORMATIONMESSAGE: // Default State
                     sTypeString = "[Information]";
                     break;
-                   case 4: // Not Configured
+                   case NOTCONFIGURED: // Not Configured
                     sTypeString = "[Not Configured]";
                     break;
                 
@@ -156,8 +156,7 @@ namespace XdPing
         public string GetMessageCSV()
         {
             // Uses the untrimmed message, unlike GetMessage.
-            string sTypeString = GetTypeString() + "," + m_sMessage;
-            return sTypeString;
+            return GetTypeString() + "," + m_sMessage;
         }
 
         public void Heading()
