@@ -190,8 +190,8 @@ namespace XdPing
 			foreach (INetFwService service in fwProfile.Services)
 			{
 				Console.WriteLine("\n\n{0, 20}{1, 20}{2, 20}",
-					((INetFwService)service).Name,
-					((INetFwService)service).Enabled,
+					service.Name,
+					service.Enabled,
 					GetServiceScope(service));
 
 				// Write the header for ports
@@ -218,10 +218,10 @@ namespace XdPing
 
 			// One format string serves both the header and the rows, so the columns stay aligned
 			// with each other.
-			string line4 = "\n\n{0, 30}{1, 20}{2, 20}{3, 20}";
+			string applicationRowFormat = "\n\n{0, 30}{1, 20}{2, 20}{3, 20}";
 
 			// Write the header for authorized applications
-			Console.WriteLine(line4,
+			Console.WriteLine(applicationRowFormat,
 				"\n\nApplication Name",
 				"Enabled",
 				"Remote Addresses",
@@ -229,7 +229,7 @@ namespace XdPing
 
 			// Write the info for authorized applications
 			foreach (INetFwAuthorizedApplication app in fwProfile.AuthorizedApplications)
-				Console.WriteLine(line4,
+				Console.WriteLine(applicationRowFormat,
 					app.Name,
 					app.Enabled,
 					app.RemoteAddresses,
