@@ -46,7 +46,7 @@ namespace XdPing
         {            
             structTIME_OF_DAY_INFO todinfo = new structTIME_OF_DAY_INFO();
             IntPtr buffer = IntPtr.Zero;
-            int[] x = new int[12];
+            int[] todFields = new int[12];
            
 
             int ret = NetRemoteTOD(ServerName, ref buffer);
@@ -59,23 +59,23 @@ namespace XdPing
 
             todinfo = (structTIME_OF_DAY_INFO)Marshal.PtrToStructure(buffer, typeof(structTIME_OF_DAY_INFO));
 
-            x[0] = todinfo.itod_elapsedt;
-            x[1] = todinfo.itod_msecs;
-            x[2] = todinfo.itod_hours;
-            x[3] = todinfo.itod_mins;
-            x[4] = todinfo.itod_secs;
-            x[5] = todinfo.itod_hunds;
-            x[6] = todinfo.itod_timezone;
-            x[7] = todinfo.itod_tinterval;
-            x[8] = todinfo.itod_day;
-            x[9] = todinfo.itod_month;
-            x[10] = todinfo.itod_year;
-            x[11] = todinfo.itod_weekday;            
+            todFields[0] = todinfo.itod_elapsedt;
+            todFields[1] = todinfo.itod_msecs;
+            todFields[2] = todinfo.itod_hours;
+            todFields[3] = todinfo.itod_mins;
+            todFields[4] = todinfo.itod_secs;
+            todFields[5] = todinfo.itod_hunds;
+            todFields[6] = todinfo.itod_timezone;
+            todFields[7] = todinfo.itod_tinterval;
+            todFields[8] = todinfo.itod_day;
+            todFields[9] = todinfo.itod_month;
+            todFields[10] = todinfo.itod_year;
+            todFields[11] = todinfo.itod_weekday;            
 
             // The buffer is allocated by NetRemoteTOD and must be released with NetApiBufferFree,
             // and only after todinfo has been copied out of it.
             NetApiBufferFree(buffer);
-            return x;
+            return todFields;
         }
 
 
