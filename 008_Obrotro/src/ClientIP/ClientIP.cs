@@ -59,8 +59,7 @@ namespace ClientIP
         // Open a handle to the server.
         public static IntPtr OpenServer(string Name)
         {
-            IntPtr server = WFOpenServer(Name);
-            return server;
+            return WFOpenServer(Name);
         }
 
 

@@ -14,7 +14,7 @@ namespace NetPerf
 
 		public BandwidthNumber( long value )
 		{
-			this.bandwidth = (float)value;
+			this.bandwidth = value;
 		}
 
 		public float Bandwidth
