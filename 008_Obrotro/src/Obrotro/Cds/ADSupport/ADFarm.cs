@@ -195,13 +195,13 @@ namespace Obrotro.Cds.ADSupport
                 {
                     foreach (SearchResult res in search)
                     {
-                        ADControllerInfo temp = new ADControllerInfo();
+                        ADControllerInfo controller = new ADControllerInfo();
                         // An SCP without a url attribute still yields an entry, with no endpoints.
                         // Only the first url value is read.
                         if (res.Properties.Contains("url"))
                         {
-                            temp.ControllerRegistrarInfo.Clear();
-                            temp.ControllerRegistrarInfo.AddRange(StringToRegistrarEndpointInfoList(res.Properties["url"][0].ToString()));
+                            controller.ControllerRegistrarInfo.Clear();
+                            controller.ControllerRegistrarInfo.AddRange(StringToRegistrarEndpointInfoList(res.Properties["url"][0].ToString()));
                         }
 
                         try
@@ -215,15 +215,15 @@ namespace Obrotro.Cds.ADSupport
 
 
                                 // Substring(3) drops the "CN=" from the RDN, so CN=DDC01 gives DDC01.
-                                temp.ControllerName = entry.Name.ToString().Substring(3);
-                                temp.ControllerDN = entry.Properties["distinguishedName"].Value.ToString();
+                                controller.ControllerName = entry.Name.ToString().Substring(3);
+                                controller.ControllerDN = entry.Properties["distinguishedName"].Value.ToString();
                                 // Both properties are read through Value.ToString(), so each must be
                                 // present on the controller object.
-                                temp.ControllerDns = entry.Properties["dNSHostName"].Value.ToString();
+                                controller.ControllerDns = entry.Properties["dNSHostName"].Value.ToString();
                             }
                             // Added only after every property read succeeds, so a partly filled entry
                             // is never returned.
-                            controllers.Add(temp);
+                            controllers.Add(controller);
                         }
 
                         catch (DirectoryServicesCOMException)
@@ -310,9 +310,9 @@ namespace Obrotro.Cds.ADSupport
 
 
                 // Find the farm SCP and check if it has all required keywords.
-                using (DirectoryEntry registrationAuthoritiesTemp = m_baseOU.Children.Find(ADSupportConstants.FarmScpCommonName))
+                using (DirectoryEntry farmScp = m_baseOU.Children.Find(ADSupportConstants.FarmScpCommonName))
                 {
-                    PropertyValueCollection keywords = registrationAuthoritiesTemp.Properties["keywords"];
+                    PropertyValueCollection keywords = farmScp.Properties["keywords"];
                     if (!keywords.Contains(ADSupportConstants.XenDesktopGuidKeyword))
                     {
                         throw new ADSupportException(ADSupportError.InvalidBaseOUStructure, childEntryName, null);
